@@ -2,7 +2,6 @@ using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Text.Json.Serialization;
 using System.Reflection.Metadata;
-using Syncfusion.Blazor.Grids;
 
 namespace Models;
 

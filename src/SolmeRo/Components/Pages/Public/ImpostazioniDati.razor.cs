@@ -1,16 +1,14 @@
 using Blazored.FluentValidation;
-using SolmeRo.Models;
+using Models;
 using FluentValidation;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
-using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Storage;
 using Newtonsoft.Json;
 using Syncfusion.Blazor.Buttons;
-using Syncfusion.Blazor.Data;
 using Syncfusion.Blazor.DataForm;
 using Syncfusion.Blazor.Popups;
 using Syncfusion.Blazor.Spinner;

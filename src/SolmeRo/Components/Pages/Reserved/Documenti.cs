@@ -13,7 +13,6 @@ using System.Threading.Tasks;
 using Syncfusion.Blazor.Inputs;
 using Syncfusion.Blazor.Spinner;
 using FluentValidation;
-using Microsoft.Maui.Media;
 
 namespace SolmeRo.Components.Pages.Reserved
 {

@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 using Blazored.FluentValidation;
 using SolmeRo.Components.Layout;
 using SolmeRo.Helpers;
-using SolmeRo.Models;
+using Models;
 using FluentValidation;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;

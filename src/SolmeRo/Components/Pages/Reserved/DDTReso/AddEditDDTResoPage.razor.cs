@@ -15,7 +15,7 @@ using System.Net.Http.Json;
 using System.Net.Http;
 using Microsoft.AspNetCore.Components.Forms;
 using FluentValidation;
-using Helpers;
+using SolmeRo.Helpers;
 using System.Linq;
 using Syncfusion.Blazor.Inputs;
 using Syncfusion.Blazor.Spinner;

@@ -9,7 +9,7 @@ using Syncfusion.Blazor.Buttons;
 using Syncfusion.Blazor.Popups;
 using System.Linq.Expressions;
 using Microsoft.JSInterop;
-using SolmeRo.Models;
+using Models;
 using Syncfusion.Blazor.Inputs;
 using System.Net.Http.Json;
 

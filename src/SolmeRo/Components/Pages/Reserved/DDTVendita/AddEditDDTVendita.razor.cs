@@ -1,6 +1,6 @@
 using SolmeRo.Components.Layout;
 using SolmeRo.Helpers;
-using SolmeRo.Models;
+using Models;
 using FluentValidation;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;

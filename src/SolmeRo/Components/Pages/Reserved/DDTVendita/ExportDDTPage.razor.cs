@@ -19,7 +19,6 @@ using Syncfusion.Blazor.Buttons;
 using Syncfusion.Blazor.Calendars;
 using Syncfusion.Blazor.Popups;
 using Syncfusion.Blazor.DataForm;
-using Microsoft.Maui.Networking;
 
 namespace SolmeRo.Components.Pages.Reserved.DDTVendita;
 

@@ -1,7 +1,7 @@
 using Microsoft.AspNetCore.Components;
 using System.ComponentModel.DataAnnotations;
 using Models;
-using Helpers;
+using SolmeRo.Helpers;
 using System.Net.Http.Json;
 using SolmeRo.Components.Layout;
 using System.Linq.Expressions;

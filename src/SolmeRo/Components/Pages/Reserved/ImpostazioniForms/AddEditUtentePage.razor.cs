@@ -1,5 +1,5 @@
 using SolmeRo.Helpers;
-using SolmeRo.Models;
+using Models;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;

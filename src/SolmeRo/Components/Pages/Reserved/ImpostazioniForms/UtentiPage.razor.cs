@@ -6,7 +6,7 @@ using System.Net.Http.Json;
 using System.Threading.Tasks;
 using SolmeRo.Components.Layout;
 using SolmeRo.Components.Pages.Reserved;
-using SolmeRo.Models;
+using Models;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;

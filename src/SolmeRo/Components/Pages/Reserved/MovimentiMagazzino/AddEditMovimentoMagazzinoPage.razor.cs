@@ -1,7 +1,7 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using System.Net.Http.Json;
-using Helpers;
+using SolmeRo.Helpers;
 using Blazored.FluentValidation;
 using FluentValidation;
 using Syncfusion.Blazor.Grids;

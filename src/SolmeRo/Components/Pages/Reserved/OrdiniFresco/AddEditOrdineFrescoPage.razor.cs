@@ -10,7 +10,7 @@ using Syncfusion.Blazor.Grids;
 using Syncfusion.Blazor.Inputs;
 using Syncfusion.Blazor.Navigations;
 using Syncfusion.Blazor.Popups;
-using SolmeRo.Models;
+using Models;
 using SolmeRo.Helpers;
 using System.Linq.Expressions;
 using System.Net.Http.Json;

@@ -11,7 +11,6 @@ using Microsoft.JSInterop;
 using System.Linq.Expressions;
 using System.Net.Http.Json;
 using System.Threading.Tasks;
-using SolmeRo.Data;
 
 namespace SolmeRo.Components.Pages.Reserved.OrdiniFresco
 {

@@ -19,7 +19,6 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
     using System.Net.Http.Json;
     using System.Text.Json;
     using Models;
-    using Syncfusion.Blazor.Grids.Internal;
     using FluentValidation;
     using Syncfusion.Blazor.Popups;
     using SolmeRo.Components.Pages.Search;

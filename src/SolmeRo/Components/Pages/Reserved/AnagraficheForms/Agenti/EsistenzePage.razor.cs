@@ -1,5 +1,5 @@
 using SolmeRo.Components.Layout;
-using SolmeRo.Models;
+using Models;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
@@ -12,7 +12,6 @@ using System.Net.Http.Json;
 using System.Text.Json;
 using System.Net.Http.Headers;
 using Syncfusion.Blazor.Inputs;
-using Syncfusion.Blazor.Notifications;
 using Syncfusion.Blazor.Spinner;
 using Syncfusion.Blazor.Popups;
 

@@ -1,5 +1,5 @@
 using Blazored.FluentValidation;
-using SolmeRo.Models;
+using Models;
 using Syncfusion.Blazor.Grids;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;

@@ -4,7 +4,7 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using SolmeRo.Helpers;
-using SolmeRo.Models;
+using Models;
 using System.Linq.Expressions;
 using System.Net.Http.Json;
 using FluentValidation;

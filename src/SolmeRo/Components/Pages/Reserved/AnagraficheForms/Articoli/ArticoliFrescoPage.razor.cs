@@ -10,7 +10,7 @@ using Syncfusion.Blazor.Spinner;
 using System.Linq.Expressions;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
-using SolmeRo.Models;
+using Models;
 
 namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Articoli;
 

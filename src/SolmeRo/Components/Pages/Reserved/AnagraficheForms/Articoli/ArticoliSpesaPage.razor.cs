@@ -7,7 +7,7 @@ using Syncfusion.Blazor.Buttons;
 using Syncfusion.Blazor.Grids;
 using Syncfusion.Blazor.Popups;
 using Syncfusion.Blazor.Spinner;
-using SolmeRo.Models;
+using Models;
 using System.Net.Http.Json;
 
 namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Articoli

@@ -1,6 +1,6 @@
 using SolmeRo.Components.Layout;
 using FluentValidation;
-using Helpers;
+using SolmeRo.Helpers;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;

@@ -13,10 +13,8 @@ using Syncfusion.Blazor.DataForm;
 using Syncfusion.Blazor.Navigations;
 using Syncfusion.Blazor.Popups;
 using Syncfusion.Blazor.Spinner;
-using SolmeRo.Components.Pages.Reserved.Imprese;
 using SolmeRo.Helpers;
-using SolmeRo.Data;
-using SolmeRo.Models;
+using Models;
 using System.Net.Http.Headers;
 
 namespace SolmeRo.Components.Pages.Reserved.TabelleForms.Banche

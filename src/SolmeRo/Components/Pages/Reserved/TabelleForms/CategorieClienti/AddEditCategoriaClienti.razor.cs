@@ -1,8 +1,7 @@
 using Blazored.FluentValidation;
 using SolmeRo.Components.Layout;
 using SolmeRo.Helpers;
-using SolmeRo.Models;
-using SolmeRo.Models.ElencoDTO;
+using Models;
 using FluentValidation;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;

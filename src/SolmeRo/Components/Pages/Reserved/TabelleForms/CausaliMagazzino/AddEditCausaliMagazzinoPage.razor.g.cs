@@ -66,7 +66,7 @@ using SolmeRo;
 #nullable disable
 #nullable restore
 #line 9 "/Applicazioni_winui/clattpavo2025-25-02-2025-1007/SolmeRo/Components/_Imports.razor"
-using SolmeRo.Models;
+using Models;
 
 #line default
 #line hidden
@@ -115,7 +115,6 @@ using Syncfusion.Blazor.DropDowns;
 #nullable disable
 #nullable restore
 #line 16 "/Applicazioni_winui/clattpavo2025-25-02-2025-1007/SolmeRo/Components/_Imports.razor"
-using Syncfusion.Blazor.Layouts;
 
 #line default
 #line hidden
@@ -129,7 +128,6 @@ using Syncfusion.Blazor.Popups;
 #nullable disable
 #nullable restore
 #line 18 "/Applicazioni_winui/clattpavo2025-25-02-2025-1007/SolmeRo/Components/_Imports.razor"
-using Syncfusion.Blazor.Cards;
 
 #line default
 #line hidden
@@ -143,7 +141,7 @@ using Syncfusion.Blazor.Grids;
 #nullable disable
 #nullable restore
 #line 20 "/Applicazioni_winui/clattpavo2025-25-02-2025-1007/SolmeRo/Components/_Imports.razor"
-using Helpers;
+using SolmeRo.Helpers;
 
 #line default
 #line hidden
@@ -157,7 +155,6 @@ using Syncfusion.Blazor.Navigations;
 #nullable disable
 #nullable restore
 #line 22 "/Applicazioni_winui/clattpavo2025-25-02-2025-1007/SolmeRo/Components/_Imports.razor"
-using Syncfusion.Blazor.Notifications;
 
 #line default
 #line hidden

@@ -9,7 +9,7 @@ using Syncfusion.Blazor.Buttons;
 using Syncfusion.Blazor.Grids;
 using Syncfusion.Blazor.Popups;
 using Syncfusion.Blazor.Spinner;
-using SolmeRo.Models;
+using Models;
 
     /// <summary>
     /// Each region owns a block of sequence numbers: spinner 3-14, list 20-47, remove dialog

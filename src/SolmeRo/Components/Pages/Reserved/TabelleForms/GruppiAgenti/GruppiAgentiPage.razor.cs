@@ -15,7 +15,7 @@ using Syncfusion.Blazor.Calendars;
 using Syncfusion.Blazor.Grids;
 using Syncfusion.Blazor.Popups;
 using SolmeRo.Components.Layout;
-using SolmeRo.Models;
+using Models;
 using System.Net.Http.Headers;
 
 

@@ -1,10 +1,8 @@
-using Syncfusion.Blazor.Data;
 using Syncfusion.Blazor.Inputs;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
-using Models.CATTMAUI;
 using Newtonsoft.Json;
 using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;

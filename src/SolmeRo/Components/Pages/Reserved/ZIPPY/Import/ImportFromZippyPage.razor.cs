@@ -1,6 +1,6 @@
 using Blazored.FluentValidation;
 using SolmeRo.Components.Layout;
-using SolmeRo.Models;
+using Models;
 using FluentValidation;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
