@@ -41,8 +41,10 @@ public class SfGrid<TValue> : ComponentBase, IGridHost
     [Parameter(CaptureUnmatchedValues = true)] public IReadOnlyDictionary<string, object> HtmlAttributes { get; set; }
 
     /// <summary>The selected records that are in DataSource, in DataSource order (on every page when the selection persists).</summary>
-    public Task<List<TValue>> GetSelectedRecordsAsync()
-        => Task.FromResult(Rows().Where(r => r is not null && selected.Contains(r)).ToList());
+    public Task<List<TValue>> GetSelectedRecordsAsync() => Task.FromResult(SelectedRecords);
+
+    /// <summary>The selected records still in DataSource, in its order.</summary>
+    public List<TValue> SelectedRecords => Rows().Where(r => r is not null && selected.Contains(r)).ToList();
 
     /// <summary>Deselects every row.</summary>
     public Task ClearSelectionAsync()

@@ -103,3 +103,8 @@ public class DialogAnimationSettings : ComponentBase
 {
     [Parameter] public DialogEffect Effect { get; set; }
 }
+
+/// <summary>Accepted for the pages' markup; they handle no dialog event.</summary>
+public class DialogEvents : ComponentBase
+{
+}

@@ -15,7 +15,7 @@ namespace SolmeRo.Components.Pages.Reserved
         using Microsoft.JSInterop;
         using SolmeRo;
         using SolmeRo.Components;
-        using SolmeRo.Models;
+        using Models;
         using System.Threading.Tasks;
         using System.Net;
         using System.Net.Http;

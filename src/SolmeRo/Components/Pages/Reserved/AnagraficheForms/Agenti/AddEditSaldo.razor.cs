@@ -21,7 +21,6 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
     using Models;
     using FluentValidation;
     using Syncfusion.Blazor.Popups;
-    using SolmeRo.Components.Pages.Search;
     using SolmeRo.Helpers;
     using Syncfusion.Blazor.Buttons;
 

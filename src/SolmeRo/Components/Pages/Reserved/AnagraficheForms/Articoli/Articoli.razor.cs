@@ -11,7 +11,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Articoli
     using Microsoft.AspNetCore.Components.Rendering;
     using Microsoft.AspNetCore.Components.Web;
     using Microsoft.JSInterop;
-    using SolmeRo.Models;
+    using Models;
     using Syncfusion.Blazor.Buttons;
     using Syncfusion.Blazor.Grids;
     using Syncfusion.Blazor.DropDowns;

@@ -24,7 +24,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Listini
     using Blazored.FluentValidation;
     using SolmeRo.Components;
     using SolmeRo.Components.Layout;
-    using SolmeRo.Models;
+    using Models;
     using Syncfusion.Blazor.Inputs;
     using Syncfusion.Blazor.DropDowns;
     using System.Linq.Expressions;

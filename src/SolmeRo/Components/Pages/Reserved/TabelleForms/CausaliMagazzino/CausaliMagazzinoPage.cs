@@ -517,3 +517,22 @@ else
     }
 }
 #pragma warning restore 1591
+namespace __Blazor.SolmeRo.Components.Pages.Reserved.TabelleForms.CausaliMagazzino.CausaliMagazzinoPage
+{
+    #line hidden
+    internal static class TypeInference
+    {
+        public static void CreateSfGrid_0<TValue>(global::Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder, int seq, int __seq0, global::System.Collections.Generic.IEnumerable<TValue> __arg0, int __seq1, global::System.Boolean __arg1, int __seq2, global::System.Boolean __arg2, int __seq3, global::System.Boolean __arg3, int __seq4, global::Microsoft.AspNetCore.Components.RenderFragment __arg4, int __seq5, global::System.Action<global::Syncfusion.Blazor.Grids.SfGrid<TValue>> __arg5)
+        {
+            __builder.OpenComponent<global::Syncfusion.Blazor.Grids.SfGrid<TValue>>(seq);
+            __builder.AddComponentParameter(__seq0, "DataSource", __arg0);
+            __builder.AddComponentParameter(__seq1, "AllowFiltering", __arg1);
+            __builder.AddComponentParameter(__seq2, "AllowSorting", __arg2);
+            __builder.AddComponentParameter(__seq3, "AllowPaging", __arg3);
+            __builder.AddComponentParameter(__seq4, "ChildContent", __arg4);
+            __builder.AddComponentReferenceCapture(__seq5, (__value) => { __arg5((global::Syncfusion.Blazor.Grids.SfGrid<TValue>)__value); });
+            __builder.CloseComponent();
+        }
+    }
+}
+#pragma warning restore 1591

@@ -1,0 +1,96 @@
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
+using Models;
+using SolmeRo.Components.Pages.Public;
+using SolmeRo.Components.Pages.Reserved;
+using SolmeRo.Components.Pages.Reserved.ImpostazioniForms;
+using Xunit;
+
+namespace SolmeRo.Tests;
+
+public class AccountTests : DataServiceContext
+{
+    private IRenderedComponent<Login> LogInThroughPage(string userName, string password)
+    {
+        var page = Render<Login>();
+        page.Find("input[name=UserName]").Change(userName);
+        page.Find("input[name=Password]").Change(password);
+        page.Find("form").Submit();
+        return page;
+    }
+
+    [Fact]
+    public void AdministratorLogsInAndIsGreetedInTheReservedArea()
+    {
+        LogInThroughPage("admin", "admin");
+
+        Eventually(() => Uri.EndsWith("/reserved"));
+        Assert.Equal(("admin", "A"), (MauiProgram.UserName, MauiProgram.UserRole));
+        Assert.False(string.IsNullOrEmpty(MauiProgram.UserToken));
+        Assert.Contains("Ciao admin", Render<Reserved>().Markup);
+    }
+
+    [Fact]
+    public void WrongPasswordIsRefusedWithTheServiceMessage()
+    {
+        var page = LogInThroughPage("admin", "sbagliata");
+
+        page.WaitForAssertion(() => Assert.Contains("Nome utente o password errati", page.Markup));
+        Assert.Equal(string.Empty, MauiProgram.UserToken);
+    }
+
+    [Fact]
+    public void UsersAreListedAddedEditedAndDeleted()
+    {
+        LogIn();
+        var users = Render<UtentiPage>();
+        users.WaitForAssertion(() => Assert.Contains("Amministratore", users.Markup));
+
+        var add = Render<AddEditUtentePage>(p => p.Add(x => x.ParameterID, "NEW|XXX"));
+        add.Find("input[name=UserName]").Change("mario");
+        add.Find("input[name=Denominazione]").Change("Mario Rossi");
+        add.Find("select").Change("U");
+        add.Find("input[name=Codice]").Change("AG1");
+        add.Find("input[type=date]").Change("2099-12-31");
+        add.Find("input[name=Password]").Change("segreta");
+        add.Find("form").Submit();
+        Eventually(() => Uri.EndsWith("/utenti"));
+        Assert.Equal("AG1", Get<User>("api/Account/mario").Codice);
+
+        Services.GetRequiredService<NavigationManager>().NavigateTo("addeditutente/EDIT|mario");
+        var edit = Render<AddEditUtentePage>(p => p.Add(x => x.ParameterID, "EDIT|mario"));
+        edit.WaitForAssertion(() => Assert.Equal("Mario Rossi", edit.Find("input[name=Denominazione]").GetAttribute("value")));
+        edit.Find("input[name=Denominazione]").Change("Mario Bianchi");
+        edit.Find("input[name=Password]").Change("segreta");
+        edit.Find("form").Submit();
+        Eventually(() => Uri.EndsWith("/utenti"));
+        Assert.Equal("Mario Bianchi", Get<User>("api/Account/mario").Denominazione);
+
+        MauiProgram.UserToken = string.Empty;
+        LogInThroughPage("mario", "segreta");
+        Eventually(() => MauiProgram.UserToken != string.Empty);
+        Assert.Equal(("mario", "U", "AG1"), (MauiProgram.UserName, MauiProgram.UserRole, MauiProgram.Codice));
+
+        LogIn();
+        var list = Render<UtentiPage>();
+        list.WaitForAssertion(() => Assert.Contains("Mario Bianchi", list.Markup));
+        list.FindAll("tr.e-row").Single(row => row.TextContent.Contains("mario")).QuerySelector("input.e-checkselect").Change(true);
+        list.Find("button[title=Rimuovi]").Click();
+        list.FindAll("button").Single(b => b.TextContent == "Si").Click();
+        list.WaitForAssertion(() => Assert.DoesNotContain("Mario Bianchi", list.Markup));
+        Assert.DoesNotContain(Get<List<User>>("api/Account"), u => u.UserName == "mario");
+    }
+
+    [Fact]
+    public void UserFormRefusesAnEmptyUserName()
+    {
+        LogIn();
+        var add = Render<AddEditUtentePage>(p => p.Add(x => x.ParameterID, "NEW|XXX"));
+        add.Find("input[name=Denominazione]").Change("Senza nome");
+        add.Find("form").Submit();
+
+        add.WaitForAssertion(() => Assert.Contains("Lo UserName non deve essere vuoto", add.Markup));
+        Assert.Single(Get<List<User>>("api/Account"));
+    }
+}
