@@ -14,9 +14,9 @@ public class AccountTests : DataServiceContext
     private IRenderedComponent<Login> LogInThroughPage(string userName, string password)
     {
         var page = Render<Login>();
-        page.Find("input[name=UserName]").Change(userName);
-        page.Find("input[name=Password]").Change(password);
-        page.Find("form").Submit();
+        page.Set("input[name=UserName]", userName);
+        page.Set("input[name=Password]", password);
+        page.SubmitForm();
         return page;
     }
 
@@ -48,22 +48,22 @@ public class AccountTests : DataServiceContext
         users.WaitForAssertion(() => Assert.Contains("Amministratore", users.Markup));
 
         var add = Render<AddEditUtentePage>(p => p.Add(x => x.ParameterID, "NEW|XXX"));
-        add.Find("input[name=UserName]").Change("mario");
-        add.Find("input[name=Denominazione]").Change("Mario Rossi");
-        add.Find("select").Change("U");
-        add.Find("input[name=Codice]").Change("AG1");
-        add.Find("input[type=date]").Change("2099-12-31");
-        add.Find("input[name=Password]").Change("segreta");
-        add.Find("form").Submit();
+        add.Set("input[name=UserName]", "mario");
+        add.Set("input[name=Denominazione]", "Mario Rossi");
+        add.Set("select", "U");
+        add.Set("input[name=Codice]", "AG1");
+        add.Set("input[type=date]", "2099-12-31");
+        add.Set("input[name=Password]", "segreta");
+        add.SubmitForm();
         Eventually(() => Uri.EndsWith("/utenti"));
         Assert.Equal("AG1", Get<User>("api/Account/mario").Codice);
 
         Services.GetRequiredService<NavigationManager>().NavigateTo("addeditutente/EDIT|mario");
         var edit = Render<AddEditUtentePage>(p => p.Add(x => x.ParameterID, "EDIT|mario"));
         edit.WaitForAssertion(() => Assert.Equal("Mario Rossi", edit.Find("input[name=Denominazione]").GetAttribute("value")));
-        edit.Find("input[name=Denominazione]").Change("Mario Bianchi");
-        edit.Find("input[name=Password]").Change("segreta");
-        edit.Find("form").Submit();
+        edit.Set("input[name=Denominazione]", "Mario Bianchi");
+        edit.Set("input[name=Password]", "segreta");
+        edit.SubmitForm();
         Eventually(() => Uri.EndsWith("/utenti"));
         Assert.Equal("Mario Bianchi", Get<User>("api/Account/mario").Denominazione);
 
@@ -75,9 +75,9 @@ public class AccountTests : DataServiceContext
         LogIn();
         var list = Render<UtentiPage>();
         list.WaitForAssertion(() => Assert.Contains("Mario Bianchi", list.Markup));
-        list.FindAll("tr.e-row").Single(row => row.TextContent.Contains("mario")).QuerySelector("input.e-checkselect").Change(true);
-        list.Find("button[title=Rimuovi]").Click();
-        list.FindAll("button").Single(b => b.TextContent == "Si").Click();
+        list.InvokeAsync(() => list.FindAll("tr.e-row").Single(row => row.TextContent.Contains("mario")).QuerySelector("input.e-checkselect").Change(true)).Wait();
+        list.Press("button[title=Rimuovi]");
+        list.PressButton("Si");
         list.WaitForAssertion(() => Assert.DoesNotContain("Mario Bianchi", list.Markup));
         Assert.DoesNotContain(Get<List<User>>("api/Account"), u => u.UserName == "mario");
     }
@@ -87,8 +87,8 @@ public class AccountTests : DataServiceContext
     {
         LogIn();
         var add = Render<AddEditUtentePage>(p => p.Add(x => x.ParameterID, "NEW|XXX"));
-        add.Find("input[name=Denominazione]").Change("Senza nome");
-        add.Find("form").Submit();
+        add.Set("input[name=Denominazione]", "Senza nome");
+        add.SubmitForm();
 
         add.WaitForAssertion(() => Assert.Contains("Lo UserName non deve essere vuoto", add.Markup));
         Assert.Single(Get<List<User>>("api/Account"));

@@ -60,3 +60,22 @@ public abstract class DataServiceContext : BunitContext
         base.Dispose(disposing);
     }
 }
+
+/// <summary>
+/// Finds and acts on an element in one step on the renderer's thread, so a render that the page
+/// starts by itself after loading cannot come in between.
+/// </summary>
+public static class PageActions
+{
+    public static void Set<T>(this IRenderedComponent<T> page, string selector, object value) where T : IComponent
+        => page.InvokeAsync(() => page.Find(selector).Change(value)).GetAwaiter().GetResult();
+
+    public static void Press<T>(this IRenderedComponent<T> page, string selector) where T : IComponent
+        => page.InvokeAsync(() => page.Find(selector).Click()).GetAwaiter().GetResult();
+
+    public static void PressButton<T>(this IRenderedComponent<T> page, string text) where T : IComponent
+        => page.InvokeAsync(() => page.FindAll("button").Single(b => b.TextContent.Trim() == text).Click()).GetAwaiter().GetResult();
+
+    public static void SubmitForm<T>(this IRenderedComponent<T> page) where T : IComponent
+        => page.InvokeAsync(() => page.Find("form").Submit()).GetAwaiter().GetResult();
+}

@@ -21,8 +21,9 @@ public class ImpostazioniDatiTests : BunitContext
     public void SavesTypedAddress()
     {
         var page = Render<ImpostazioniDati>();
-        page.WaitForElement("input[name=RESTUrl]").Change("http://127.0.0.1:5080");
-        page.Find("form").Submit();
+        page.WaitForElement("input[name=RESTUrl]");
+        page.Set("input[name=RESTUrl]", "http://127.0.0.1:5080");
+        page.SubmitForm();
 
         page.WaitForAssertion(() => Assert.Contains("Aggiornamento eseguito con successo", page.Markup));
         Assert.Equal("http://127.0.0.1:5080", MauiProgram.RESTUrl);
@@ -34,7 +35,7 @@ public class ImpostazioniDatiTests : BunitContext
     {
         var page = Render<ImpostazioniDati>();
         page.WaitForElement("input[name=RESTUrl]");
-        page.Find("form").Submit();
+        page.SubmitForm();
 
         page.WaitForAssertion(() => Assert.Contains("Deve essere impostato un indirizzo valido per il servizio Dati", page.Markup));
         Assert.Equal(string.Empty, MauiProgram.RESTUrl);
