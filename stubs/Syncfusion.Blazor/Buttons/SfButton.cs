@@ -33,6 +33,9 @@ public class SfButton : ComponentBase
         }
         builder.AddContent(7, Content);
         builder.AddContent(8, ChildContent);
+        // The icon fonts are not here: an icon-only button shows its tooltip text instead.
+        if (Content == null && ChildContent == null && Attributes?.TryGetValue("title", out var title) == true)
+            builder.AddContent(9, title);
         builder.CloseElement();
     }
 }
