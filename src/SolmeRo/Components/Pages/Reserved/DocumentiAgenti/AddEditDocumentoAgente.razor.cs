@@ -376,7 +376,7 @@ namespace SolmeRo.Components.Pages.Reserved.DocumentiAgenti
                 dropdown.CloseComponent();
                 dropdown.OpenComponent<DropDownListEvents<string, Agente>>(3);
                 // Besides binding the code, the change handler also stores the whole Agente
-                // object. The validator checks that object, not the code.
+                // object.
                 dropdown.AddComponentParameter(4, "ValueChange", EventCallback.Factory.Create<Syncfusion.Blazor.DropDowns.ChangeEventArgs<string, Agente>>(this, OnDDLAgentiValueChange));
                 dropdown.CloseComponent();
             }));
@@ -1168,7 +1168,7 @@ namespace SolmeRo.Components.Pages.Reserved.DocumentiAgenti
         private async void onAddClick(Microsoft.AspNetCore.Components.Web.MouseEventArgs args)
         {
             //Verifico se Codice documento e agente sono settati
-            if (SelectedRK.CodiceAgente == null || SelectedRK.Numero == string.Empty)
+            if (string.IsNullOrEmpty(SelectedRK.CodiceAgente) || SelectedRK.Numero == string.Empty)
             {
                 MsgError = "Selezionare un Agente / N. Doc. prima di aggiungere righe al Documento";
                 ErrorDialogVisibility = true;
@@ -1373,8 +1373,6 @@ namespace SolmeRo.Components.Pages.Reserved.DocumentiAgenti
             if(args.Value != null)
             {
                 SelectedRK.CodiceAgente = args.Value;
-                // The Agente object is stored next to the code because the validator checks
-                // Agente, not CodiceAgente.
                 SelectedRK.Agente = args.ItemData;
                 await InvokeAsync(StateHasChanged);
             }
@@ -1386,14 +1384,14 @@ namespace SolmeRo.Components.Pages.Reserved.DocumentiAgenti
         }
 
         /// <summary>
-        /// Header rules checked on submit: agent object, date, number and at least one row. Data is
+        /// Header rules checked on submit: agent code, date, number and at least one row. Data is
         /// a DateTime, so NotEmpty rejects only its default value.
         /// </summary>
         public class DocumentoAgenteValidator : AbstractValidator<DocumentoAgente>
         {
             public DocumentoAgenteValidator()
             {
-                RuleFor(documento => documento.Agente).NotEmpty().WithMessage("Deve essere selezionato un Agente");
+                RuleFor(documento => documento.CodiceAgente).NotEmpty().WithMessage("Deve essere selezionato un Agente");
                 RuleFor(documento => documento.Data).NotEmpty().WithMessage("Deve essere Impostata una Data Documento");
                 RuleFor(documento => documento.Numero).NotEmpty().WithMessage("Deve essere Impostato una Numero Documento");
                 RuleFor(documento => documento.Righe).NotEmpty().WithMessage("Deve esistere almeno una riga nel Documento");
