@@ -86,7 +86,8 @@ public static class AccountRoutes
                         Password = Hash(admin["Password"] ?? "admin"),
                         Denominazione = admin["Denominazione"] ?? "Amministratore",
                         Codice = admin["Codice"] ?? "0",
-                        Role = "A",
+                        // The pages' office role: "U" sees every agent's records, "A" (agent) only its own.
+                        Role = "U",
                         DataScadenzaValidita = DateTime.MaxValue.Date
                     });
                 user = users.Find(login.UserName ?? "");

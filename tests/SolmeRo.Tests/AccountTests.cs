@@ -26,7 +26,7 @@ public class AccountTests : DataServiceContext
         LogInThroughPage("admin", "admin");
 
         Eventually(() => Uri.EndsWith("/reserved"));
-        Assert.Equal(("admin", "A"), (MauiProgram.UserName, MauiProgram.UserRole));
+        Assert.Equal(("admin", "U"), (MauiProgram.UserName, MauiProgram.UserRole));
         Assert.False(string.IsNullOrEmpty(MauiProgram.UserToken));
         Assert.Contains("Ciao admin", Render<Reserved>().Markup);
     }
@@ -50,7 +50,7 @@ public class AccountTests : DataServiceContext
         var add = Render<AddEditUtentePage>(p => p.Add(x => x.ParameterID, "NEW|XXX"));
         add.Set("input[name=UserName]", "mario");
         add.Set("input[name=Denominazione]", "Mario Rossi");
-        add.Set("select", "U");
+        add.Set("select", "A");
         add.Set("input[name=Codice]", "AG1");
         add.Set("input[type=date]", "2099-12-31");
         add.Set("input[name=Password]", "segreta");
@@ -70,7 +70,7 @@ public class AccountTests : DataServiceContext
         MauiProgram.UserToken = string.Empty;
         LogInThroughPage("mario", "segreta");
         Eventually(() => MauiProgram.UserToken != string.Empty);
-        Assert.Equal(("mario", "U", "AG1"), (MauiProgram.UserName, MauiProgram.UserRole, MauiProgram.Codice));
+        Assert.Equal(("mario", "A", "AG1"), (MauiProgram.UserName, MauiProgram.UserRole, MauiProgram.Codice));
 
         LogIn();
         var list = Render<UtentiPage>();

@@ -71,8 +71,8 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Listini
         public bool fGeneraZero = false;
 
         /// <summary>
-        /// "A" shows the remove and "generate from another list" buttons; "U" makes the user code
-        /// sent to the API "0".
+        /// "U" shows the remove and "generate from another list" buttons, and also makes the user
+        /// code sent to the API "0".
         /// </summary>
         public string UserRole { get; set; } = string.Empty;
         public string CodiceUtente { get; set; } = string.Empty;
@@ -180,9 +180,9 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Listini
                 builder.CloseComponent();
                 builder.CloseElement();
 
-                // The remove and "generate from another list" buttons exist only for role "A".
+                // The remove and "generate from another list" buttons exist only for role "U".
                 // Other users can still add, open details and generate from articles.
-                if (UserRole == "A")
+                if (UserRole == "U")
                 {
                     builder.OpenElement(48, "div");
                     builder.AddAttribute(49, "class", "col-xs-1 col-sm-1 col-lg-1 col-md-1");
