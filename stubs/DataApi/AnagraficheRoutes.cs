@@ -48,7 +48,7 @@ public static class AnagraficheRoutes
 
         var spesa = store.Define<ArticoloSpesa>(a => [a.IDArticolo, a.Variante],
             a => a.DescrizioneArticolo = articoli.Find(a.IDArticolo)?.Descrizione ?? a.DescrizioneArticolo);
-        app.MapTable(spesa, "api/ArticoliSpesa", "{articolo}/{variante}", Crud.Get | Crud.Add | Crud.Update);
+        app.MapTable(spesa, "api/ArticoliSpesa", "{articolo}/{variante}");
         app.MapGet("api/ArticoliSpesa/GetAll", () => spesa.List());
 
         var inventari = store.Define<ArticoloInventario>(i => [i.IDMagazzino, i.IDArticolo, i.Data], i =>

@@ -22,6 +22,14 @@ public class SfDataForm : ComponentBase
     [Parameter] public EventCallback<EditContext> OnInvalidSubmit { get; set; }
     [Parameter] public RenderFragment ChildContent { get; set; }
 
+    /// <summary>The items show the model's current values: a page that changes the model in place and renders again updates them.</summary>
+    internal readonly HashSet<FormItem> Items = [];
+
+    protected override void OnParametersSet()
+    {
+        foreach (var item in Items) item.Refresh();
+    }
+
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenComponent<EditForm>(0);
@@ -75,6 +83,7 @@ public class Template : ComponentBase
 public class FormItem : ComponentBase, IDisposable
 {
     [CascadingParameter] public EditContext EditContext { get; set; }
+    [CascadingParameter] public SfDataForm Form { get; set; }
     [Parameter] public string Field { get; set; }
     [Parameter] public string LabelText { get; set; }
     [Parameter] public int? ColumnSpan { get; set; }
@@ -85,8 +94,11 @@ public class FormItem : ComponentBase, IDisposable
 
     private EditContext subscribed;
 
+    internal void Refresh() => StateHasChanged();
+
     protected override void OnParametersSet()
     {
+        Form?.Items.Add(this);
         if (subscribed == EditContext) return;
         if (subscribed != null) subscribed.OnValidationStateChanged -= Changed;
         subscribed = EditContext;
@@ -97,6 +109,7 @@ public class FormItem : ComponentBase, IDisposable
 
     public void Dispose()
     {
+        Form?.Items.Remove(this);
         if (subscribed != null) subscribed.OnValidationStateChanged -= Changed;
     }
 

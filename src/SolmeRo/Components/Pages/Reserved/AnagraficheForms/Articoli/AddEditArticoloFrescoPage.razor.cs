@@ -254,7 +254,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Articoli
 
             //Riferimento Prodotto
             items.OpenComponent<Syncfusion.Blazor.DataForm.FormItem>(4);
-            items.AddComponentParameter(5, "Field", "Descrizione");
+            items.AddComponentParameter(5, "Field", "RifProdotto");
             items.AddComponentParameter(6, "ColumnSpan", (int?)9);
             items.AddAttribute(7, "ChildContent", (RenderFragment)(item =>
             {
