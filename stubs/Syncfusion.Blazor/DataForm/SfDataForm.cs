@@ -22,6 +22,9 @@ public class SfDataForm : ComponentBase
     [Parameter] public EventCallback<EditContext> OnInvalidSubmit { get; set; }
     [Parameter] public RenderFragment ChildContent { get; set; }
 
+    /// <summary>The fields the FormItems show with their messages.</summary>
+    internal HashSet<string> Fields { get; } = [];
+
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenComponent<EditForm>(0);
@@ -36,8 +39,35 @@ public class SfDataForm : ComponentBase
             form.AddComponentParameter(2, "IsFixed", true);
             form.AddComponentParameter(3, "ChildContent", ChildContent);
             form.CloseComponent();
+            form.OpenComponent<OtherMessages>(4);
+            form.AddComponentParameter(5, "Form", this);
+            form.CloseComponent();
         }));
         builder.CloseComponent();
+    }
+}
+
+/// <summary>The validation messages of model members that no FormItem shows (e.g. a rule on a list of rows).</summary>
+public class OtherMessages : ComponentBase, IDisposable
+{
+    [CascadingParameter] public EditContext EditContext { get; set; }
+    [Parameter] public SfDataForm Form { get; set; }
+
+    protected override void OnInitialized() => EditContext.OnValidationStateChanged += Changed;
+
+    private void Changed(object sender, ValidationStateChangedEventArgs e) => InvokeAsync(StateHasChanged);
+
+    public void Dispose() => EditContext.OnValidationStateChanged -= Changed;
+
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
+    {
+        foreach (var message in EditContext.GetValidationMessages().Except(Form.Fields.SelectMany(f => EditContext.GetValidationMessages(new FieldIdentifier(EditContext.Model, f)))))
+        {
+            builder.OpenElement(0, "div");
+            builder.AddAttribute(1, "class", "validation-message text-danger");
+            builder.AddContent(2, message);
+            builder.CloseElement();
+        }
     }
 }
 
@@ -75,6 +105,7 @@ public class Template : ComponentBase
 public class FormItem : ComponentBase, IDisposable
 {
     [CascadingParameter] public EditContext EditContext { get; set; }
+    [CascadingParameter] public SfDataForm Form { get; set; }
     [Parameter] public string Field { get; set; }
     [Parameter] public string LabelText { get; set; }
     [Parameter] public int? ColumnSpan { get; set; }
@@ -87,6 +118,7 @@ public class FormItem : ComponentBase, IDisposable
 
     protected override void OnParametersSet()
     {
+        if (Field != null) Form?.Fields.Add(Field);
         if (subscribed == EditContext) return;
         if (subscribed != null) subscribed.OnValidationStateChanged -= Changed;
         subscribed = EditContext;

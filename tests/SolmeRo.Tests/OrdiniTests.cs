@@ -1,0 +1,152 @@
+using System.Net.Http.Json;
+using System.Text;
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
+using Models;
+using SolmeRo.Components.Pages.Reserved.ImpostazioniForms;
+using SolmeRo.Components.Pages.Reserved.ListeSpesa;
+using SolmeRo.Components.Pages.Reserved.OrdiniFresco;
+using Xunit;
+
+namespace SolmeRo.Tests;
+
+public class OrdiniTests : DataServiceContext
+{
+    static readonly string Oggi = DateTime.Today.ToString("yyyy-MM-dd");
+
+    /// <summary>A fresh-goods supplier F1 with products P1 and P2 (article A1), agents AG1 and AG2, and the order time slot.</summary>
+    void Arrange(string start, string end)
+    {
+        LogIn();
+        Task.Run(async () =>
+        {
+            await Api.PostAsJsonAsync("api/Fornitori", new Fornitore { Codice = "F1", RagioneSociale = "Latteria Alpina", Testo1 = "S" });
+            await Api.PostAsJsonAsync("api/Articoli", new Articolo { ID = "A1", Descrizione = "Mozzarella", Fornitore = "F1", IDUm1 = "KG", CostoBase = 5m, IDTipoIVA = "4" });
+            await Api.PostAsJsonAsync("api/ArticoliFresco", new ArticoloFresco { Codice = "P1", Descrizione = "Mozzarella 125g", RifProdotto = "A1", Coefficente = 0.125 });
+            await Api.PostAsJsonAsync("api/ArticoliFresco", new ArticoloFresco { Codice = "P2", Descrizione = "Mozzarella 250g", RifProdotto = "A1", Coefficente = 0.25 });
+            await Api.PostAsJsonAsync("api/Agenti", new Agente { Codice = "AG1", RagioneSociale = "Rossi Mario" });
+            await Api.PostAsJsonAsync("api/Agenti", new Agente { Codice = "AG2", RagioneSociale = "Verdi Luca" });
+        }).Wait();
+        Fascia(start, end);
+    }
+
+    void Fascia(string start, string end)
+    {
+        var fascia = new DatoGenerico { Tabella = "FasceOrarie", Codice = "ORDINIFRESCO", Testo1 = start, Testo2 = end };
+        Task.Run(async () => (await Api.PutAsJsonAsync("api/DatiGenerici/FasceOrarie/ORDINIFRESCO", fascia)).IsSuccessStatusCode
+            || (await Api.PostAsJsonAsync("api/DatiGenerici", fascia)).IsSuccessStatusCode).Wait();
+    }
+
+    /// <summary>Window that never contains the current time (start after end) and one that always does.</summary>
+    const string Mai = "23:59:59", MaiFine = "00:00", Sempre = "00:00", SempreFine = "23:59:59";
+
+    void Ordine(string id, string agente, params (string Prodotto, double Qta)[] righe) => Task.Run(() => Api.PostAsJsonAsync("api/OrdiniFresco", new OrdineFresco
+    {
+        IDOrdine = id, CodiceAgente = agente, CodiceFornitore = "F1", DataOrdine = DateTime.Today,
+        Righe = righe.Select((r, i) => new DettaglioOrdineFresco { NumeroRiga = (i + 1) * 1000, CodiceProdottoFresco = r.Prodotto, Quantita = r.Qta }).ToList()
+    })).Wait();
+
+    List<OrdineFresco> Ordini() => Get<List<OrdineFresco>>($"api/OrdiniFresco/GetAll/*ALL*|{Oggi}|{Oggi}|*ALL*");
+
+    void LogInAs(string userName, string role, string codice)
+    {
+        Task.Run(() => Api.PostAsJsonAsync("api/Account/Post", new User { UserName = userName, Password = "pw", Denominazione = userName, Role = role, Codice = codice, DataScadenzaValidita = DateTime.Today.AddYears(1) })).Wait();
+        LogIn(userName, "pw");
+    }
+
+    void Navigate(string uri) => Services.GetRequiredService<NavigationManager>().NavigateTo(uri);
+
+    static void Check<T>(IRenderedComponent<T> page, string text) where T : IComponent
+    {
+        var row = page.FindAll("tr.e-row").First(r => r.TextContent.Contains(text));
+        row.QuerySelector("input.e-checkselect")!.Change(true);
+    }
+
+    void AssertPdfSaved(string fileName)
+    {
+        Eventually(() => JSInterop.Invocations.Any(i => i.Identifier == "saveAsFile" && (string?)i.Arguments[0] == fileName));
+        var call = JSInterop.Invocations.Last(i => i.Identifier == "saveAsFile" && (string?)i.Arguments[0] == fileName);
+        Assert.StartsWith("%PDF", Encoding.ASCII.GetString(Convert.FromBase64String((string)call.Arguments[1]!)[..4]));
+    }
+
+    [Fact]
+    public void AgentAddsEditsAndDeletesAnOrderWithRowsAndPrintsIt()
+    {
+        Arrange(Mai, MaiFine);
+        LogInAs("rossi", "A", "AG1");
+
+        var add = Render<AddEditOrdineFrescoPage>(p => p.Add(x => x.ParameterID, "NEW"));
+        add.WaitForAssertion(() => Assert.Contains("Latteria Alpina", add.Markup));
+        add.SubmitForm();
+        add.WaitForAssertion(() => Assert.Contains("Deve esistere almeno una riga in Ordine", add.Markup));
+        Assert.Empty(Ordini());
+
+        add.Set("select", "F1");
+        foreach (var (prodotto, qta) in new[] { ("P1", "8"), ("P2", "4") })
+        {
+            add.Press("button[title='Aggiungi Riga']");
+            add.WaitForAssertion(() => Assert.Contains("Mozzarella 250g", add.Markup));
+            add.Set(".e-dialog select", prodotto);
+            add.Set(".e-dialog .e-numerictextbox input", qta);
+            add.PressButton("OK");
+        }
+        add.PressButton("Annulla");
+        add.SubmitForm();
+        Eventually(() => Uri.EndsWith("/ordinifresco"));
+        var ordine = Assert.Single(Ordini());
+        Assert.Equal(("AG1", "F1"), (ordine.CodiceAgente, ordine.CodiceFornitore));
+        Assert.Equal([("P1", 8.0), ("P2", 4.0)], ordine.Righe.Select(r => (r.CodiceProdottoFresco, r.Quantita)));
+
+        Ordine("altro", "AG2", ("P1", 1));
+        var list = Render<OrdiniFrescoPage>();
+        list.WaitForAssertion(() => Assert.Contains("Rossi Mario", list.Markup));
+        Assert.DoesNotContain("Verdi Luca", list.Markup);
+        list.InvokeAsync(() => list.Find("tr.e-row").DoubleClick()).Wait();
+        Eventually(() => Uri.EndsWith("/addeditordinefresco/EDIT%7C" + ordine.IDOrdine) || Uri.EndsWith("/addeditordinefresco/EDIT|" + ordine.IDOrdine));
+
+        var edit = Render<AddEditOrdineFrescoPage>(p => p.Add(x => x.ParameterID, "EDIT|" + ordine.IDOrdine));
+        edit.WaitForAssertion(() => Assert.Contains("Modifica Ordine Fresco", edit.Markup));
+        edit.InvokeAsync(() => edit.FindAll("tr.e-row").First(r => r.TextContent.Contains("P2")).DoubleClick()).Wait();
+        edit.Set(".e-dialog .e-numerictextbox input", "6");
+        edit.PressButton("OK");
+        edit.SubmitForm();
+        Eventually(() => Ordini().Single(o => o.IDOrdine == ordine.IDOrdine).Righe.Last().Quantita == 6);
+
+        list.InvokeAsync(() => Check(list, "Rossi Mario")).Wait();
+        list.Press("button[title='Stampa Ordine Fresco']");
+        AssertPdfSaved("OrdineFrescoAgente_AG1.pdf");
+        list.Press("button[title=Rimuovi]");
+        list.PressButton("Si");
+        Eventually(() => Ordini().Single().IDOrdine == "altro");
+    }
+
+    [Fact]
+    public void TimeSlotBlocksTheAgentAndOfficeUserSeesAllOrdersReadOnlyAndPrintsSupplierReports()
+    {
+        Arrange(Sempre, SempreFine);
+        Ordine("o1", "AG1", ("P1", 8));
+        Ordine("o2", "AG2", ("P1", 2), ("P2", 3));
+
+        LogInAs("rossi", "A", "AG1");
+        var agent = Render<OrdiniFrescoPage>();
+        agent.WaitForAssertion(() => Assert.Contains("Rossi Mario", agent.Markup));
+        agent.Press("button[title=Aggiungi]");
+        agent.WaitForAssertion(() => Assert.Contains("Impossibile aggiungere Ordini nelle fascie temporali non abilitate", agent.Markup));
+
+        Fascia(Mai, MaiFine);
+        LogInAs("ufficio", "U", "0");
+        var office = Render<OrdiniFrescoPage>();
+        office.WaitForAssertion(() => Assert.Contains("Verdi Luca", office.Markup));
+        Assert.Contains("Rossi Mario", office.Markup);
+        var readOnly = Render<AddEditOrdineFrescoPage>(p => p.Add(x => x.ParameterID, "EDIT|o1"));
+        readOnly.WaitForAssertion(() => Assert.Contains("Dettaglio Ordine Fresco", readOnly.Markup));
+        Assert.Empty(readOnly.FindAll("button[title='Aggiungi Riga']"));
+
+        office.InvokeAsync(() => Check(office, "Verdi Luca")).Wait();
+        office.Press("button[title='Stampa Ordine Fresco Fornitore']");
+        AssertPdfSaved("OrdineFrescoFornitore_F1.pdf");
+        office.Press("button[title='Stampa Pivot Fornitore']");
+        AssertPdfSaved("PivotFornitore_F1.pdf");
+    }
+}
