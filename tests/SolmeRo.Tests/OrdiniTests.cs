@@ -149,4 +149,84 @@ public class OrdiniTests : DataServiceContext
         office.Press("button[title='Stampa Pivot Fornitore']");
         AssertPdfSaved("PivotFornitore_F1.pdf");
     }
+
+    [Fact]
+    public void SupplierOrdersOfADayMoveToAnotherDay()
+    {
+        Arrange(Mai, MaiFine);
+        Ordine("o1", "AG1", ("P1", 8));
+        Ordine("o2", "AG2", ("P2", 3));
+        var domani = DateTime.Today.AddDays(1);
+
+        var page = Render<CambioDataFrescoPage>();
+        page.WaitForAssertion(() => Assert.Contains("TUTTI I FORNITORI", page.Markup));
+        page.PressButton("Applica Filtro");
+        page.WaitForAssertion(() => Assert.Contains("Latteria Alpina", page.Find("tr.e-row").TextContent));
+        page.InvokeAsync(() => Check(page, "Latteria Alpina")).Wait();
+        page.InvokeAsync(() => page.FindAll("input[type=date]")[1].Change(domani.ToString("yyyy-MM-dd"))).Wait();
+        page.Press("button[title='Cambia Data']");
+
+        Eventually(() => Ordini().Count == 0);
+        var spostati = Get<List<OrdineFresco>>($"api/OrdiniFresco/GetAll/F1|{domani:yyyy-MM-dd}|{domani:yyyy-MM-dd}|*ALL*");
+        Assert.Equal(["o1", "o2"], spostati.Select(o => o.IDOrdine).Order());
+    }
+
+    [Fact]
+    public void AgentDocumentsAreGeneratedFromTheFreshOrdersFromTheAgentsList()
+    {
+        Arrange(Mai, MaiFine);
+        Ordine("o1", "AG1", ("P1", 8), ("P2", 4));
+        Ordine("o2", "AG2", ("P1", 16));
+        List<DocumentoAgente> Documenti(string agente) => Get<List<DocumentoAgente>>($"api/DocumentiAgenti/GetAll/{agente}|{Oggi}|{Oggi}");
+
+        var agenti = Render<SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti.AgentiPage>();
+        agenti.WaitForAssertion(() => Assert.Contains("Rossi Mario", agenti.Markup));
+        agenti.InvokeAsync(() => Check(agenti, "Rossi Mario")).Wait();
+        agenti.Press("button[title='Genera Doc da Fresco']");
+        Eventually(() => Uri.EndsWith("/generadocdafresco/AG1"));
+
+        var page = Render<GeneraDocDaFrescoPage>(p => p.Add(x => x.ParameterID, "AG1"));
+        page.WaitForAssertion(() => Assert.Contains("Rossi Mario", page.Markup));
+        page.PressButton("Avvia Generazione");
+        page.WaitForAssertion(() => Assert.Contains("Generazione Documenti Terminata", page.Markup));
+        var riga = Assert.Single(Assert.Single(Documenti("AG1")).Righe);
+        Assert.Equal(("A1", 2.0, 5.0), (riga.IDArticolo, riga.Quantita, riga.Prezzo));
+        Assert.Empty(Documenti("AG2"));
+
+        page.PressButton("OK");
+        page.Set("input[type=checkbox]", true);
+        page.PressButton("Avvia Generazione");
+        Eventually(() => Documenti("AG2").Count == 1);
+        Assert.Equal(2.0, Assert.Single(Documenti("AG2")[0].Righe).Quantita);
+        Assert.Equal(2.0, Assert.Single(Documenti("AG1")[0].Righe).Quantita);
+    }
+
+    [Fact]
+    public void TimeSlotIsSavedFromItsPageAndTheOrdersPageAppliesIt()
+    {
+        LogIn();
+        Task.Run(() => Api.PostAsJsonAsync("api/Agenti", new Agente { Codice = "0", RagioneSociale = "Sede" })).Wait();
+        var page = Render<FasceOrariePage>();
+        page.WaitForAssertion(() => Assert.Equal("06:30", page.FindAll("input[type=time]")[0].GetAttribute("value")));
+        page.InvokeAsync(() => page.FindAll("input[type=time]")[0].Change("00:00")).Wait();
+        page.SubmitForm();
+        page.WaitForAssertion(() => Assert.Contains("Deve essere selezionata una ora di inizio", page.Markup));
+        Assert.Null(Get<DatoGenerico?>("api/DatiGenerici/FasceOrarie/ORDINIFRESCO"));
+
+        page.InvokeAsync(() => page.FindAll("input[type=time]")[0].Change("00:01")).Wait();
+        page.InvokeAsync(() => page.FindAll("input[type=time]")[1].Change("23:59")).Wait();
+        page.SubmitForm();
+        Eventually(() => Uri.EndsWith("/reserved"));
+        var fascia = Get<DatoGenerico>("api/DatiGenerici/FasceOrarie/ORDINIFRESCO");
+        Assert.Equal((new TimeOnly(0, 1), new TimeOnly(23, 59)), (TimeOnly.Parse(fascia.Testo1!), TimeOnly.Parse(fascia.Testo2!)));
+
+        var again = Render<FasceOrariePage>();
+        again.WaitForAssertion(() => Assert.Equal("23:59", again.FindAll("input[type=time]")[1].GetAttribute("value")));
+        var orders = Render<OrdiniFrescoPage>();
+        orders.WaitForAssertion(() => Assert.Contains("Lista Ordini Fresco", orders.Markup));
+        orders.Press("button[title=Aggiungi]");
+        var now = TimeOnly.FromDateTime(DateTime.Now);
+        if (now > new TimeOnly(0, 1) && now < new TimeOnly(23, 59))
+            orders.WaitForAssertion(() => Assert.Contains("Impossibile aggiungere Ordini", orders.Markup));
+    }
 }
