@@ -229,4 +229,63 @@ public class OrdiniTests : DataServiceContext
         if (now > new TimeOnly(0, 1) && now < new TimeOnly(23, 59))
             orders.WaitForAssertion(() => Assert.Contains("Impossibile aggiungere Ordini", orders.Markup));
     }
+
+    [Fact]
+    public void AgentAddsEditsPrintsAndDeletesItsShoppingListAndTheOfficeSeesAll()
+    {
+        Arrange(Mai, MaiFine);
+        Task.Run(async () =>
+        {
+            await Api.PostAsJsonAsync("api/ArticoliSpesa", new ArticoloSpesa { IDArticolo = "S1", Variante = "01", Descrizione = "Burro 1kg", UM = "PZ" });
+            await Api.PostAsJsonAsync("api/ArticoliSpesa", new ArticoloSpesa { IDArticolo = "S2", Variante = "01", Descrizione = "Panna 500ml", UM = "PZ" });
+            await Api.PostAsJsonAsync("api/ListeSpesa", new ListaSpesa { CodiceAgente = "AG2", Righe = [new DettaglioListaSpesa { NumeroRiga = 1000, IDArticolo = "S1", Variante = "01", Descrizione = "Burro 1kg", IDUm = "PZ", Quantita = 1 }] });
+        }).Wait();
+        LogInAs("rossi", "A", "AG1");
+
+        var list = Render<ListeSpesaPage>();
+        list.WaitForAssertion(() => Assert.Contains("La tua Lista Spesa", list.Markup));
+        Assert.DoesNotContain("Verdi Luca", list.Markup);
+        list.Press("button[title=Aggiungi]");
+        Eventually(() => Uri.EndsWith("/addeditlistaspesa/NEW%7CAG1") || Uri.EndsWith("/addeditlistaspesa/NEW|AG1"));
+
+        var add = Render<AddEditListaSpesaPage>(p => p.Add(x => x.ParameterID, "NEW|AG1"));
+        add.WaitForAssertion(() => Assert.Contains("Rossi Mario", add.Markup));
+        add.SubmitForm();
+        add.WaitForAssertion(() => Assert.Contains("Deve esistere almeno una riga nella Lista", add.Markup));
+        Assert.Null(Get<ListaSpesa?>("api/ListeSpesa/AG1"));
+        foreach (var (codice, pezzi) in new[] { ("S1", "3"), ("S2", "5") })
+        {
+            add.Press("button[title='Aggiungi Riga']");
+            add.Set(".e-dialog input[placeholder='Cerca x Codice']", codice);
+            add.Set(".e-dialog input[placeholder=Pezzi]", pezzi);
+            add.PressButton("OK");
+        }
+        add.PressButton("Annulla");
+        add.SubmitForm();
+        Eventually(() => Uri.EndsWith("/listespesa"));
+        Assert.Equal([("S1", 3.0), ("S2", 5.0)], Get<ListaSpesa>("api/ListeSpesa/AG1").Righe.Select(r => (r.IDArticolo, r.Quantita)));
+
+        var edit = Render<AddEditListaSpesaPage>(p => p.Add(x => x.ParameterID, "EDIT|AG1"));
+        edit.WaitForAssertion(() => Assert.Contains("Panna 500ml", edit.Markup));
+        edit.InvokeAsync(() => edit.FindAll("tr.e-row").First(r => r.TextContent.Contains("Panna")).DoubleClick()).Wait();
+        edit.Set(".e-dialog input[placeholder=Pezzi]", "7");
+        edit.PressButton("OK");
+        edit.SubmitForm();
+        Eventually(() => Get<ListaSpesa>("api/ListeSpesa/AG1").Righe.Last().Quantita == 7);
+
+        var mine = Render<ListeSpesaPage>();
+        mine.WaitForAssertion(() => Assert.Contains("Rossi Mario", mine.Markup));
+        mine.InvokeAsync(() => Check(mine, "Rossi Mario")).Wait();
+        mine.Press("button[title='Stampa Lista Spesa']");
+        AssertPdfSaved("ListaSpesa_AG1.pdf");
+
+        LogInAs("ufficio", "U", "0");
+        var all = Render<ListeSpesaPage>();
+        all.WaitForAssertion(() => Assert.Contains("Verdi Luca", all.Markup));
+        all.InvokeAsync(() => Check(all, "Rossi Mario")).Wait();
+        all.Press("button[title=Rimuovi]");
+        all.PressButton("Si");
+        Eventually(() => Get<ListaSpesa?>("api/ListeSpesa/AG1") is null);
+        all.WaitForAssertion(() => Assert.DoesNotContain("Rossi Mario", all.Markup));
+    }
 }
