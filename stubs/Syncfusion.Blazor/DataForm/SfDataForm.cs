@@ -22,7 +22,10 @@ public class SfDataForm : ComponentBase
     [Parameter] public EventCallback<EditContext> OnInvalidSubmit { get; set; }
     [Parameter] public RenderFragment ChildContent { get; set; }
 
-    /// <summary>The items show the model's current values: a page that changes the model in place and renders again updates them.</summary>
+    /// <summary>
+    /// The items, each showing its field with its messages. They show the model's current values:
+    /// a page that changes the model in place and renders again updates them.
+    /// </summary>
     internal readonly HashSet<FormItem> Items = [];
 
     protected override void OnParametersSet()
@@ -44,8 +47,35 @@ public class SfDataForm : ComponentBase
             form.AddComponentParameter(2, "IsFixed", true);
             form.AddComponentParameter(3, "ChildContent", ChildContent);
             form.CloseComponent();
+            form.OpenComponent<OtherMessages>(4);
+            form.AddComponentParameter(5, "Form", this);
+            form.CloseComponent();
         }));
         builder.CloseComponent();
+    }
+}
+
+/// <summary>The validation messages of model members that no FormItem shows (e.g. a rule on a list of rows).</summary>
+public class OtherMessages : ComponentBase, IDisposable
+{
+    [CascadingParameter] public EditContext EditContext { get; set; }
+    [Parameter] public SfDataForm Form { get; set; }
+
+    protected override void OnInitialized() => EditContext.OnValidationStateChanged += Changed;
+
+    private void Changed(object sender, ValidationStateChangedEventArgs e) => InvokeAsync(StateHasChanged);
+
+    public void Dispose() => EditContext.OnValidationStateChanged -= Changed;
+
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
+    {
+        foreach (var message in EditContext.GetValidationMessages().Except(Form.Items.Where(i => i.Field != null).SelectMany(i => EditContext.GetValidationMessages(new FieldIdentifier(EditContext.Model, i.Field)))))
+        {
+            builder.OpenElement(0, "div");
+            builder.AddAttribute(1, "class", "validation-message text-danger");
+            builder.AddContent(2, message);
+            builder.CloseElement();
+        }
     }
 }
 
