@@ -153,7 +153,7 @@ public static class Calcoli
     public static string NextDDTAgente(Store store, int anno, string agente)
     {
         lock (store.Gate)
-            return (Api.LastNumber(store.Of<DDTVendita>().Rows.Where(d => d.Anno == anno && Api.Is(d.CodiceAgente, agente)).Select(d => d.Numero)) + 1).ToString();
+            return (Api.LastNumber(store.Of<DDTVendita>().Rows.Where(d => d.Anno == anno).Select(d => d.Numero)) + 1).ToString();
     }
 }
 

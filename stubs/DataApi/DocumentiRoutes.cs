@@ -27,7 +27,8 @@ public static class DocumentiRoutes
         var articoli = store.Of<Articolo>();
         var freschi = store.Of<ArticoloFresco>();
 
-        // Sales DDTs. GetAll filter: agent|customer|from|to. Numbers run per year and agent.
+        // Sales DDTs. GetAll filter: agent|customer|from|to. The key is year + number, so the
+        // agent's next number (GetLastDDTAgente + 1) follows the year's last DDT of any agent.
         var vendita = store.Define<DDTVendita>(d => [d.Anno, d.Numero], d =>
         {
             d.Cliente = clienti.Get(d.CodiceCliente) ?? d.Cliente;
@@ -45,7 +46,7 @@ public static class DocumentiRoutes
         });
         app.MapGet("api/DDTVendita/GetLastDDTAgente/{anno}/{agente}", (int anno, string agente) =>
         {
-            lock (store.Gate) return Api.LastNumber(vendita.Rows.Where(d => d.Anno == anno && Api.Is(d.CodiceAgente, agente)).Select(d => d.Numero));
+            lock (store.Gate) return Api.LastNumber(vendita.Rows.Where(d => d.Anno == anno).Select(d => d.Numero));
         });
 
         // Supplier DDTs. GetAll filter: supplier|from|to. Numbers run per year.

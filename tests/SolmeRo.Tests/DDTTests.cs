@@ -1,0 +1,122 @@
+using System.Net.Http.Json;
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
+using Models;
+using SolmeRo.Components.Pages.Reserved.DDTVendita;
+using Xunit;
+
+namespace SolmeRo.Tests;
+
+public class DDTTests : DataServiceContext
+{
+    static readonly string Today = DateTime.Today.ToString("yyyy-MM-dd");
+
+    public DDTTests()
+    {
+        LogIn();
+        Post("api/Agenti", new Agente { Codice = "AG1", RagioneSociale = "Agente Uno" });
+        Post("api/Agenti", new Agente { Codice = "AG2", RagioneSociale = "Agente Due" });
+        Post("api/Clienti", new Cliente { Codice = "CL1", RagioneSociale = "Bar Centrale", Agente = "AG1", IDListino = "L1" });
+        Post("api/TestateListini", new TestataListino { IDListino = "L1", Descrizione = "Listino bar" });
+        Post("api/Listini", new Listino { IDListino = "L1", IDArticolo = "MOZ", Scaglione = 999999, Prezzo = 9m, ScL1 = 10, ScL2 = 0, ScL3 = 0 });
+        Post("api/Articoli", new Articolo { ID = "MOZ", Descrizione = "Mozzarella", IDUm1 = "KG", IDTipoIVA = "4", CostoBase = 8m });
+        Post("api/Articoli", new Articolo { ID = "RIC", Descrizione = "Ricotta", IDUm1 = "KG", IDTipoIVA = "10", CostoBase = 5m });
+    }
+
+    void Post<T>(string route, T body) =>
+        Task.Run(async () => (await Api.PostAsJsonAsync(route, body)).EnsureSuccessStatusCode()).Wait();
+
+    void Navigate(string uri) => Services.GetRequiredService<NavigationManager>().NavigateTo(uri);
+
+    /// <summary>Waits for the page to hand a PDF report to saveAsFile under a name starting with fileStart.</summary>
+    void SavedPdf(string fileStart)
+    {
+        Eventually(() => JSInterop.Invocations.Any(i => i.Identifier == "saveAsFile" && ((string)i.Arguments[0]).StartsWith(fileStart)));
+        var data = (string)JSInterop.Invocations.Last(i => i.Identifier == "saveAsFile").Arguments[1];
+        Assert.StartsWith("%PDF", System.Text.Encoding.ASCII.GetString(Convert.FromBase64String(data)[..4]));
+    }
+
+    static void TickAll<T>(IRenderedComponent<T> page) where T : IComponent
+    {
+        for (var i = 0; i < page.FindAll("tr.e-row").Count; i++)
+            page.InvokeAsync(() => page.FindAll("tr.e-row input.e-checkselect")[i].Change(true)).Wait();
+    }
+
+    static string Righe(Models.DDTVendita d) => string.Join("; ", d.Righe.Select(r => $"{r.IDArticolo} {r.Quantita}x{r.Prezzo}-{r.ScL1}% iva {r.IVA}"));
+
+    [Fact]
+    public void SalesDDTIsNumberedAddedEditedPrintedAndDeleted()
+    {
+        var anno = DateTime.Today.Year;
+        var add = Render<AddEditDDTVendita>(p => p.Add(x => x.ParameterID, $"NEW|*ALL*|yyyy|xxxx | {Today}|{Today}"));
+        add.WaitForElement("select");
+        add.InvokeAsync(() => add.FindAll("select")[0].Change("AG1")).Wait();
+        add.WaitForAssertion(() => Assert.Equal("1", add.FindAll("form input[type=text]")[0].GetAttribute("value")));
+        add.InvokeAsync(() => add.FindAll("select")[1].Change("CL1")).Wait();
+        add.Press("button[title='Aggiungi Riga']");
+        add.Set("input[placeholder='Cerca x Codice']", "RIC");
+        add.Set("input[placeholder=Quantita]", "3");
+        add.PressButton("OK");
+        add.PressButton("Annulla");
+        add.SubmitForm();
+        Eventually(() => Uri.Contains("/ddtvendita/AG1|"));
+        Assert.Equal("RIC 3x5-0% iva 10", Righe(Get<Models.DDTVendita>($"api/DDTVendita/{anno}/1")));
+
+        var second = Render<AddEditDDTVendita>(p => p.Add(x => x.ParameterID, $"NEW|*ALL*|yyyy|xxxx | {Today}|{Today}"));
+        second.WaitForElement("select");
+        second.InvokeAsync(() => second.FindAll("select")[0].Change("AG1")).Wait();
+        second.WaitForAssertion(() => Assert.Equal("2", second.FindAll("form input[type=text]")[0].GetAttribute("value")));
+
+        // Editing: a line changed, and a line added at the customer's price-list price and discount.
+        var edit = Render<AddEditDDTVendita>(p => p.Add(x => x.ParameterID, $"EDIT|AG1|{anno}|1|{Today}|{Today}"));
+        edit.WaitForAssertion(() => Assert.Single(edit.FindAll("tr.e-row")));
+        edit.InvokeAsync(() => edit.Find("tr.e-row").DoubleClick()).Wait();
+        edit.Set("input[placeholder=Quantita]", "4");
+        edit.PressButton("OK");
+        edit.Press("button[title='Aggiungi Riga']");
+        edit.Set("input[placeholder='Cerca x Codice']", "MOZ");
+        edit.Set("input[placeholder=Quantita]", "2");
+        edit.PressButton("OK");
+        edit.PressButton("Annulla");
+        edit.SubmitForm();
+        Eventually(() => Righe(Get<Models.DDTVendita>($"api/DDTVendita/{anno}/1")) == "RIC 4x5-0% iva 10; MOZ 2x9-10% iva 4");
+
+        var list = Render<DDTVenditaPage>(p => p.Add(x => x.ParameterID, $"AG1|{Today}|{Today}"));
+        list.WaitForAssertion(() => Assert.Contains("Bar Centrale", list.Find("tr.e-row").TextContent));
+        list.InvokeAsync(() => list.Find("tr.e-row input.e-checkselect").Change(true)).Wait();
+        list.Press("button[title='Stampa DDT']");
+        SavedPdf($"DDT_{anno}_1");
+        list.Press("button[title=Rimuovi]");
+        list.PressButton("Si");
+        list.WaitForAssertion(() => Assert.Empty(list.FindAll("tr.e-row")));
+        Assert.Empty(Get<List<Models.DDTVendita>>($"api/DDTVendita/GetAll/**|**|{Today}|{Today}"));
+    }
+
+    void Documento(string numero, string agente, DateTime data, params (string Articolo, double Qta)[] righe) =>
+        Post("api/DocumentiAgenti", new DocumentoAgente
+        {
+            Anno = data.Year, Numero = numero, Data = data, CodiceAgente = agente,
+            Righe = righe.Select((r, i) => new DettaglioDocumentoAgente { NumeroRiga = i + 1, IDArticolo = r.Articolo, IDUm = "KG", Quantita = r.Qta, Prezzo = 6, AliquotaIVA = 4 }).ToList()
+        });
+
+    [Fact]
+    public void DDTAreGeneratedFromTheChosenAgentsDocuments()
+    {
+        var ieri = DateTime.Today.AddDays(-1);
+        Documento("1", "AG1", ieri, ("MOZ", 2));
+        Documento("2", "AG1", DateTime.Today, ("MOZ", 1), ("RIC", 4));
+        Documento("3", "AG2", DateTime.Today, ("RIC", 7));
+
+        var page = Render<GeneraDDTPage>();
+        page.WaitForAssertion(() => Assert.Equal(2, page.FindAll("tr.e-row").Count));
+        page.Set("input[type=date]", ieri.ToString("yyyy-MM-dd"));
+        TickAll(page);
+        page.PressButton("Avvia Generazione");
+        page.WaitForAssertion(() => Assert.Contains("Generazione DDT Terminata correttamente", page.Markup));
+
+        var ddt = Get<List<Models.DDTVendita>>($"api/DDTVendita/GetAll/**|**|{ieri:yyyy-MM-dd}|{Today}");
+        Assert.Equal(["AG1 1 MOZ 2x6-0% iva 4", "AG1 2 MOZ 1x6-0% iva 4; RIC 4x6-0% iva 4", "AG2 3 RIC 7x6-0% iva 4"],
+            ddt.Select(d => $"{d.CodiceAgente} {d.Numero} {Righe(d)}").Order());
+    }
+}
