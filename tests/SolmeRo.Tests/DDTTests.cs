@@ -119,4 +119,57 @@ public class DDTTests : DataServiceContext
         Assert.Equal(["AG1 1 MOZ 2x6-0% iva 4", "AG1 2 MOZ 1x6-0% iva 4; RIC 4x6-0% iva 4", "AG2 3 RIC 7x6-0% iva 4"],
             ddt.Select(d => $"{d.CodiceAgente} {d.Numero} {Righe(d)}").Order());
     }
+
+    void DDT(string numero, string agente, string cliente, DateTime data, params (string Articolo, double Qta)[] righe) =>
+        Post("api/DDTVendita", new Models.DDTVendita
+        {
+            Anno = data.Year, Numero = numero, Data = data, CodiceAgente = agente, CodiceCliente = cliente, TrasportoACura = "M",
+            Righe = righe.Select((r, i) => new DettaglioDDTVendita { NumeroRiga = (i + 1) * 1000, IDArticolo = r.Articolo, IDUm = "KG", Quantita = r.Qta, Prezzo = 6, IVA = 4 }).ToList()
+        });
+
+    [Fact]
+    public void ChosenAgentsDDTAreExportedAsBolseqZip()
+    {
+        var (dal, al) = (new DateTime(2025, 3, 1), new DateTime(2025, 3, 31));
+        DDT("1", "AG1", "CL1", dal, ("MOZ", 2));
+        DDT("2", "AG2", "CL1", al, ("RIC", 3), ("MOZ", 1));
+        DDT("3", "AG1", "CL1", al.AddDays(1), ("RIC", 9));
+        Post("api/Agenti", new Agente { Codice = "AG3", RagioneSociale = "Agente Tre" });
+        DDT("4", "AG3", "CL1", al, ("RIC", 5));
+
+        var page = Render<ExportDDTPage>();
+        page.WaitForAssertion(() => Assert.Equal(3, page.FindAll("tr.e-row").Count));
+        page.InvokeAsync(() => page.FindAll("input[type=date]")[0].Change("2025-03-01")).Wait();
+        page.InvokeAsync(() => page.FindAll("input[type=date]")[1].Change("2025-03-31")).Wait();
+        page.InvokeAsync(() => page.FindAll("tr.e-row input.e-checkselect")[0].Change(true)).Wait();
+        page.InvokeAsync(() => page.FindAll("tr.e-row input.e-checkselect")[1].Change(true)).Wait();
+        page.PressButton("Avvia Esportazione");
+
+        Eventually(() => JSInterop.Invocations.Any(i => i.Identifier == "saveAsFile"));
+        var call = JSInterop.Invocations.Single(i => i.Identifier == "saveAsFile");
+        Assert.Equal("BOLSEQ.zip", call.Arguments[0]);
+        using var zip = new System.IO.Compression.ZipArchive(new MemoryStream(Convert.FromBase64String((string)call.Arguments[1])));
+        var lines = new StreamReader(zip.GetEntry("BOLSEQ.txt").Open()).ReadToEnd().Split("\r\n", StringSplitOptions.RemoveEmptyEntries);
+        Assert.Equal(["1;AG1;MOZ;2", "2;AG2;RIC;3", "2;AG2;MOZ;1"], lines.Skip(1).Select(l => l.Split(';')).Select(f => $"{f[1]};{f[3]};{f[9]};{f[12]}"));
+    }
+
+    [Fact]
+    public void SalesSummaryTotalsAnArticlePerCustomerAndIsPrinted()
+    {
+        Post("api/Clienti", new Cliente { Codice = "CL2", RagioneSociale = "Caseificio Sud", Agente = "AG2", IDListino = "L1" });
+        DDT("1", "AG1", "CL1", DateTime.Today, ("MOZ", 2), ("RIC", 5));
+        DDT("2", "AG1", "CL1", DateTime.Today, ("MOZ", 1.5));
+        DDT("3", "AG2", "CL2", DateTime.Today, ("MOZ", 4));
+
+        var page = Render<RiepilogoVendutoPage>();
+        page.WaitForElement("input[placeholder='Cod. Articolo']");
+        page.Set("input[placeholder='Cod. Articolo']", "MOZ");
+        page.Set("input[type=checkbox]", true);
+        page.PressButton("Applica Filtro");
+        page.WaitForAssertion(() => Assert.Equal(["Bar Centrale 3.50", "Caseificio Sud 4.00", "TOTALE GENERALE 7.50"],
+            page.FindAll("tr.e-row").Select(r => string.Join(" ", r.QuerySelectorAll("td").Select(c => c.TextContent.Trim())))));
+
+        page.Press("button[title='Stampa Riepilogo']");
+        SavedPdf("RiepilogoVenduto.pdf");
+    }
 }
