@@ -3,6 +3,8 @@ using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using Models;
+using SolmeRo.Components.Pages.Reserved.DDTFornitori;
+using SolmeRo.Components.Pages.Reserved.DDTReso;
 using SolmeRo.Components.Pages.Reserved.DDTVendita;
 using Xunit;
 
@@ -20,6 +22,7 @@ public class DDTTests : DataServiceContext
         Post("api/Clienti", new Cliente { Codice = "CL1", RagioneSociale = "Bar Centrale", Agente = "AG1", IDListino = "L1" });
         Post("api/TestateListini", new TestataListino { IDListino = "L1", Descrizione = "Listino bar" });
         Post("api/Listini", new Listino { IDListino = "L1", IDArticolo = "MOZ", Scaglione = 999999, Prezzo = 9m, ScL1 = 10, ScL2 = 0, ScL3 = 0 });
+        Post("api/Fornitori", new Fornitore { Codice = "FO1", RagioneSociale = "Latteria Nord" });
         Post("api/Articoli", new Articolo { ID = "MOZ", Descrizione = "Mozzarella", IDUm1 = "KG", IDTipoIVA = "4", CostoBase = 8m });
         Post("api/Articoli", new Articolo { ID = "RIC", Descrizione = "Ricotta", IDUm1 = "KG", IDTipoIVA = "10", CostoBase = 5m });
     }
@@ -171,5 +174,72 @@ public class DDTTests : DataServiceContext
 
         page.Press("button[title='Stampa Riepilogo']");
         SavedPdf("RiepilogoVenduto.pdf");
+    }
+
+    /// <summary>
+    /// A supplier DDT page (supplier or return): a new DDT for FO1 with one line, then a second
+    /// one numbered next; the first is edited (the line's quantity) and both are saved.
+    /// </summary>
+    void AddAndEditSupplierDDT<TPage>(string route, string quantita, Func<string, double> quantitaSalvata) where TPage : IComponent
+    {
+        var anno = DateTime.Today.Year;
+        for (var numero = 1; numero <= 2; numero++)
+        {
+            var add = Render<TPage>(p => p.TryAdd("ParameterID", "NEW"));
+            add.WaitForAssertion(() => Assert.Equal($"{numero}", add.FindAll("form input[type=text]")[0].GetAttribute("value")));
+            add.Set("form select", "FO1");
+            add.Press("button[title='Aggiungi Riga']");
+            add.Set("input[placeholder='Cerca x Codice']", "RIC");
+            add.Set(quantita, $"{numero + 1}");
+            add.PressButton("OK");
+            add.PressButton("Annulla");
+            add.SubmitForm();
+            Eventually(() => Uri.EndsWith(route, StringComparison.OrdinalIgnoreCase));
+            Assert.Equal(numero + 1, quantitaSalvata($"{anno}/{numero}"));
+            Navigate("/");
+        }
+
+        var edit = Render<TPage>(p => p.TryAdd("ParameterID", $"EDIT|{anno}|1"));
+        edit.WaitForAssertion(() => Assert.Single(edit.FindAll("tr.e-row")));
+        edit.InvokeAsync(() => edit.Find("tr.e-row").DoubleClick()).Wait();
+        edit.Set(quantita, "6");
+        edit.PressButton("OK");
+        edit.SubmitForm();
+        Eventually(() => quantitaSalvata($"{anno}/1") == 6);
+    }
+
+    /// <summary>The list of a supplier DDT page: filtered to today, the first DDT printed, then both deleted.</summary>
+    void PrintAndDeleteSupplierDDT<TList>(string file) where TList : IComponent
+    {
+        var list = Render<TList>();
+        list.WaitForElement("table");
+        list.PressButton("Applica Filtro");
+        list.WaitForAssertion(() => Assert.Equal(2, list.FindAll("tr.e-row").Count));
+        Assert.Contains("Latteria Nord", list.Find("tr.e-row").TextContent);
+        list.InvokeAsync(() => list.FindAll("tr.e-row input.e-checkselect").First().Change(true)).Wait();
+        list.Press("button[title='Stampa DDT']");
+        SavedPdf(file);
+        TickAll(list);
+        list.Press("button[title=Rimuovi]");
+        list.PressButton("Si");
+        list.WaitForAssertion(() => Assert.Empty(list.FindAll("tr.e-row")));
+    }
+
+    [Fact]
+    public void SupplierDDTIsNumberedAddedEditedPrintedAndDeleted()
+    {
+        AddAndEditSupplierDDT<AddEditDDTFornitorePage>("/ddtfornitori", "input[placeholder=Quantita]",
+            key => Get<DDTFornitore>("api/DDTFornitori/" + key).Righe.Single().Quantita);
+        PrintAndDeleteSupplierDDT<DDTFornitoriPage>($"DDTFornitore_{DateTime.Today.Year}_1");
+        Assert.Empty(Get<List<DDTFornitore>>($"api/DDTFornitori/GetAll/**|{Today}|{Today}"));
+    }
+
+    [Fact]
+    public void ReturnDDTIsNumberedAddedEditedPrintedAndDeleted()
+    {
+        AddAndEditSupplierDDT<AddEditDDTResoPage>("/ddtreso", "input#Quantita",
+            key => Get<Models.DDTReso>("api/DDTReso/" + key).Righe.Single().Quantita);
+        PrintAndDeleteSupplierDDT<DDTResoPage>($"DDTReso_{DateTime.Today.Year}_1");
+        Assert.Empty(Get<List<Models.DDTReso>>($"api/DDTReso/GetAll/**|{Today}|{Today}"));
     }
 }
