@@ -6,6 +6,7 @@ using Models;
 using SolmeRo.Components.Pages.Reserved.DDTFornitori;
 using SolmeRo.Components.Pages.Reserved.DDTReso;
 using SolmeRo.Components.Pages.Reserved.DDTVendita;
+using SolmeRo.Components.Pages.Reserved.MovimentiMagazzino;
 using Xunit;
 
 namespace SolmeRo.Tests;
@@ -242,4 +243,45 @@ public class DDTTests : DataServiceContext
         PrintAndDeleteSupplierDDT<DDTResoPage>($"DDTReso_{DateTime.Today.Year}_1");
         Assert.Empty(Get<List<Models.DDTReso>>($"api/DDTReso/GetAll/**|{Today}|{Today}"));
     }
+
+    [Fact]
+    public void StockMovementsAreListedAddedEditedPrintedAndDeleted()
+    {
+        Post("api/CausaliMagazzino", new CausaleMagazzino { Codice = "CAR", Descrizione = "Carico", Tipo = "C" });
+        Post("api/CausaliMagazzino", new CausaleMagazzino { Codice = "SCA", Descrizione = "Scarico", Tipo = "S" });
+        foreach (var (causale, articolo, qta) in new[] { ("CAR", "MOZ", "12"), ("SCA", "RIC", "3") })
+        {
+            var add = Render<AddEditMovimentoMagazzinoPage>(p => p.Add(x => x.ParameterID, "NEW|AG1|0"));
+            add.WaitForElement("form select");
+            add.Set("form select", causale);
+            add.Set("input[placeholder='Cerca x Codice']", articolo);
+            add.Set("input[name=Qta]", qta);
+            add.SubmitForm();
+            Eventually(() => Uri.EndsWith("/MovimentiMagazzino"));
+            Navigate("/");
+        }
+        Assert.Equal(["1 AG1 CAR Carico C MOZ KG 12", "2 AG1 SCA Scarico S RIC KG 3"], Movimenti());
+
+        var edit = Render<AddEditMovimentoMagazzinoPage>(p => p.Add(x => x.ParameterID, "EDIT|AG1|2"));
+        edit.WaitForAssertion(() => Assert.Equal("3", edit.Find("input[name=Qta]").GetAttribute("value")));
+        edit.Set("input[name=Qta]", "4");
+        edit.SubmitForm();
+        Eventually(() => Movimenti().Last() == "2 AG1 SCA Scarico S RIC KG 4");
+
+        var list = Render<MovimentiMagazzinoPage>();
+        list.WaitForElement("select option[value=AG1]");
+        list.Set("select", "AG1");
+        list.PressButton("Applica Filtro");
+        list.WaitForAssertion(() => Assert.Equal(2, list.FindAll("tr.e-row").Count));
+        list.Press("button[title=Stampa]");
+        SavedPdf("MovimentiMagazzino_AG1.pdf");
+        list.InvokeAsync(() => list.FindAll("tr.e-row input.e-checkselect").First().Change(true)).Wait();
+        list.Press("button[title=Rimuovi]");
+        list.PressButton("Si");
+        list.WaitForAssertion(() => Assert.Single(list.FindAll("tr.e-row")));
+        Assert.Single(Movimenti());
+    }
+
+    List<string> Movimenti() => Get<List<MovimentoMagazzino>>($"api/MovimentiMagazzino/GetAll/AG1/{Today}/{Today}")
+        .Select(m => $"{m.ID} {m.IDMagazzino} {m.CodiceCausale} {m.DescrizioneCausale} {m.TipoCausale} {m.IDArticolo} {m.UM} {m.Qta}").ToList();
 }
