@@ -7,6 +7,7 @@ using SolmeRo.Components.Pages.Reserved.DDTFornitori;
 using SolmeRo.Components.Pages.Reserved.DDTReso;
 using SolmeRo.Components.Pages.Reserved.DDTVendita;
 using SolmeRo.Components.Pages.Reserved.MovimentiMagazzino;
+using SolmeRo.Components.Pages.Reserved.Statistiche;
 using Xunit;
 
 namespace SolmeRo.Tests;
@@ -284,4 +285,41 @@ public class DDTTests : DataServiceContext
 
     List<string> Movimenti() => Get<List<MovimentoMagazzino>>($"api/MovimentiMagazzino/GetAll/AG1/{Today}/{Today}")
         .Select(m => $"{m.ID} {m.IDMagazzino} {m.CodiceCausale} {m.DescrizioneCausale} {m.TipoCausale} {m.IDArticolo} {m.UM} {m.Qta}").ToList();
+
+    [Fact]
+    public void AgentStatisticsAndSummaryArePrinted()
+    {
+        Documento("1", "AG1", DateTime.Today, ("MOZ", 2), ("RIC", 4));
+        Documento("2", "AG2", DateTime.Today, ("RIC", 1));
+
+        var page = Render<StatistichePage>();
+        page.WaitForElement("select option[value=AG1]");
+        page.InvokeAsync(() => page.FindAll("select")[0].Change("AG1")).Wait();
+        page.PressButton("Avvia Stampa");
+        SavedPdf("Statistica_AG1.pdf");
+        page.InvokeAsync(() => page.FindAll("select")[1].Change("P")).Wait();
+        page.PressButton("Avvia Stampa");
+        SavedPdf("Prospetto_AG1.pdf");
+    }
+
+    [Fact]
+    public void FormsRefuseAnEmptyRequiredFieldWithTheirMessage()
+    {
+        void Refuses<TPage>(string parameter, string message) where TPage : IComponent
+        {
+            var page = Render<TPage>(p => p.TryAdd("ParameterID", parameter));
+            page.WaitForElement("form");
+            page.SubmitForm();
+            page.WaitForAssertion(() => Assert.Contains(message, page.Markup));
+        }
+        Refuses<AddEditDDTVendita>($"NEW|*ALL*|yyyy|xxxx | {Today}|{Today}", "Deve essere selezionato un Agente");
+        Refuses<AddEditDDTFornitorePage>("NEW", "Deve essere selezionato un Fornitore");
+        Refuses<AddEditDDTResoPage>("NEW", "Deve essere selezionato un Fornitore");
+        Refuses<AddEditMovimentoMagazzinoPage>("NEW|AG1|0", "Il Codice Articolo non deve essere vuoto");
+
+        Assert.Empty(Get<List<Models.DDTVendita>>($"api/DDTVendita/GetAll/**|**|{Today}|{Today}"));
+        Assert.Empty(Get<List<DDTFornitore>>($"api/DDTFornitori/GetAll/**|{Today}|{Today}"));
+        Assert.Empty(Get<List<Models.DDTReso>>($"api/DDTReso/GetAll/**|{Today}|{Today}"));
+        Assert.Empty(Movimenti());
+    }
 }
