@@ -211,11 +211,11 @@ public class DDTTests : DataServiceContext
     }
 
     /// <summary>The list of a supplier DDT page: filtered to today, the first DDT printed, then both deleted.</summary>
-    void PrintAndDeleteSupplierDDT<TList>(string file) where TList : IComponent
+    void PrintAndDeleteSupplierDDT<TList>(string file, bool loadsOnOpen) where TList : IComponent
     {
         var list = Render<TList>();
         list.WaitForElement("table");
-        list.PressButton("Applica Filtro");
+        if (!loadsOnOpen) list.PressButton("Applica Filtro");
         list.WaitForAssertion(() => Assert.Equal(2, list.FindAll("tr.e-row").Count));
         Assert.Contains("Latteria Nord", list.Find("tr.e-row").TextContent);
         list.InvokeAsync(() => list.FindAll("tr.e-row input.e-checkselect").First().Change(true)).Wait();
@@ -232,7 +232,7 @@ public class DDTTests : DataServiceContext
     {
         AddAndEditSupplierDDT<AddEditDDTFornitorePage>("/ddtfornitori", "input[placeholder=Quantita]",
             key => Get<DDTFornitore>("api/DDTFornitori/" + key).Righe.Single().Quantita);
-        PrintAndDeleteSupplierDDT<DDTFornitoriPage>($"DDTFornitore_{DateTime.Today.Year}_1");
+        PrintAndDeleteSupplierDDT<DDTFornitoriPage>($"DDTFornitore_{DateTime.Today.Year}_1", loadsOnOpen: true);
         Assert.Empty(Get<List<DDTFornitore>>($"api/DDTFornitori/GetAll/**|{Today}|{Today}"));
     }
 
@@ -241,7 +241,7 @@ public class DDTTests : DataServiceContext
     {
         AddAndEditSupplierDDT<AddEditDDTResoPage>("/ddtreso", "input#Quantita",
             key => Get<Models.DDTReso>("api/DDTReso/" + key).Righe.Single().Quantita);
-        PrintAndDeleteSupplierDDT<DDTResoPage>($"DDTReso_{DateTime.Today.Year}_1");
+        PrintAndDeleteSupplierDDT<DDTResoPage>($"DDTReso_{DateTime.Today.Year}_1", loadsOnOpen: false);
         Assert.Empty(Get<List<Models.DDTReso>>($"api/DDTReso/GetAll/**|{Today}|{Today}"));
     }
 
