@@ -17,8 +17,31 @@ public class SfCheckBox<TChecked> : ComponentBase
     [Parameter(CaptureUnmatchedValues = true)] public Dictionary<string, object> HtmlAttributes { get; set; }
     [CascadingParameter] private EditContext EditContext { get; set; }
 
-    protected override void BuildRenderTree(RenderTreeBuilder builder) =>
-        CheckInput.Render(builder, this, "e-checkbox-wrapper form-check", Checked is true, Label, HtmlAttributes, OnChangeAsync);
+    /// <summary>The wrapper's classes and the input's role: SfSwitch styles the same input as a switch.</summary>
+    private protected virtual (string CssClass, string Role) Look => ("e-checkbox-wrapper form-check", null);
+
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
+    {
+        builder.OpenElement(0, "label");
+        builder.AddAttribute(1, "class", Look.CssClass);
+        builder.OpenElement(2, "input");
+        builder.AddAttribute(3, "type", "checkbox");
+        builder.AddAttribute(4, "class", "form-check-input");
+        builder.AddAttribute(5, "role", Look.Role);
+        builder.AddAttribute(6, "checked", Checked is true);
+        builder.AddAttribute(7, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, OnChangeAsync));
+        builder.SetUpdatesAttributeName("checked");
+        builder.AddMultipleAttributes(8, HtmlAttributes);
+        builder.CloseElement();
+        if (!string.IsNullOrEmpty(Label))
+        {
+            builder.OpenElement(9, "span");
+            builder.AddAttribute(10, "class", "e-label form-check-label");
+            builder.AddContent(11, Label);
+            builder.CloseElement();
+        }
+        builder.CloseElement();
+    }
 
     private async Task OnChangeAsync(ChangeEventArgs e)
     {
@@ -26,33 +49,5 @@ public class SfCheckBox<TChecked> : ComponentBase
         Checked = value;
         await CheckedChanged.InvokeAsync(value);
         InputSupport.NotifyFieldChanged(EditContext, CheckedExpression);
-    }
-}
-
-/// <summary>The markup shared by SfCheckBox and SfSwitch: label > input[type=checkbox] + text.</summary>
-internal static class CheckInput
-{
-    public static void Render(RenderTreeBuilder builder, object receiver, string cssClass, bool isChecked, string label,
-        Dictionary<string, object> attributes, Func<ChangeEventArgs, Task> onChange, string role = null)
-    {
-        builder.OpenElement(0, "label");
-        builder.AddAttribute(1, "class", cssClass);
-        builder.OpenElement(2, "input");
-        builder.AddAttribute(3, "type", "checkbox");
-        builder.AddAttribute(4, "class", "form-check-input");
-        builder.AddAttribute(5, "role", role);
-        builder.AddAttribute(6, "checked", isChecked);
-        builder.AddAttribute(7, "onchange", EventCallback.Factory.Create(receiver, onChange));
-        builder.SetUpdatesAttributeName("checked");
-        builder.AddMultipleAttributes(8, attributes);
-        builder.CloseElement();
-        if (!string.IsNullOrEmpty(label))
-        {
-            builder.OpenElement(9, "span");
-            builder.AddAttribute(10, "class", "e-label form-check-label");
-            builder.AddContent(11, label);
-            builder.CloseElement();
-        }
-        builder.CloseElement();
     }
 }
