@@ -92,7 +92,7 @@ public static class AnagraficheRoutes
         });
 
         app.MapTable(listini, "api/Listini", "{id}/{articolo}/{scaglione}", Crud.Get | Crud.Add | Crud.Delete);
-        app.MapGet("api/Listini/{id}", (string id) => listini.List(l => Api.Is(l.IDListino, id)));
+        app.MapGet("api/Listini/{id?}", (string? id) => listini.List(l => Api.Is(l.IDListino, id)));
         // With ModificaInTuttiIListini the same article in the user's other lists gets the change
         // VariazionePercentuale (%) and then VariazioneImporto on its price.
         app.MapPut("api/Listini/{id}/{articolo}/{scaglione}/{utente}", (string id, string articolo, string scaglione, string utente, Listino row) =>

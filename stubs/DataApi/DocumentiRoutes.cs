@@ -96,7 +96,15 @@ public static class DocumentiRoutes
             d.Agente = agenti.Find(d.CodiceAgente) ?? d.Agente;
             d.Righe = d.Righe.OrderBy(r => r.NumeroRiga).ToList();
         });
-        documenti.OnWrite = d => { foreach (var r in d.Righe) (r.Anno, r.Numero) = (d.Anno, d.Numero); };
+        // A row marked "Ad Altro Agente" goes to the other agent's warehouse.
+        documenti.OnWrite = d =>
+        {
+            foreach (var r in d.Righe)
+            {
+                (r.Anno, r.Numero) = (d.Anno, d.Numero);
+                if (r.fAdAltroAgente && !string.IsNullOrEmpty(r.CodiceAltroAgente)) r.IDMagazzino = r.CodiceAltroAgente;
+            }
+        };
         app.MapTable(documenti, "api/DocumentiAgenti", "{anno}/{numero}", Crud.Keyed);
         app.MapGet("api/DocumentiAgenti/GetAll/{filtro}", (string filtro) =>
         {

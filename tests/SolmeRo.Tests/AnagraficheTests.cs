@@ -25,15 +25,15 @@ public class AnagraficheTests : RecordPageTests
     void Article(string id, string descrizione, string fornitore, decimal prezzo = 1) =>
         Post("api/Articoli", new Articolo { ID = id, Descrizione = descrizione, Fornitore = fornitore, IDUm1 = "PZ", IDTipoIVA = "4", PrezzoBase = prezzo });
 
-    /// <summary>An agent user (role U): the fresh and shopping-list articles are edited by this role.</summary>
-    void LogInAsAgentUser()
+    /// <summary>An agent user (role A) of agent AG1.</summary>
+    void LogInAsAgent()
     {
-        Post("api/Account/Post", new User { UserName = "banco", Password = "banco", Denominazione = "Banco", Role = "U", Codice = "AG1", DataScadenzaValidita = DateTime.Today.AddYears(1) });
+        Post("api/Account/Post", new User { UserName = "banco", Password = "banco", Denominazione = "Banco", Role = "A", Codice = "AG1", DataScadenzaValidita = DateTime.Today.AddYears(1) });
         LogIn("banco", "banco");
     }
 
-    [Fact]
-    public void CustomersAreListedPerAgentAddedEditedWithTheirAddressesAndDeleted()
+    /// <summary>The customer form with its price list, category, payment, agent AG1, bank and courier chosen.</summary>
+    IRenderedComponent<AddEditClientePage> CustomerForm()
     {
         Post("api/Agenti", new Agente { Codice = "AG1", RagioneSociale = "Agente Uno" });
         Post("api/Agenti", new Agente { Codice = "AG2", RagioneSociale = "Agente Due" });
@@ -42,10 +42,17 @@ public class AnagraficheTests : RecordPageTests
         Post("api/CondizioniPagamento", new CondizionePagamento { Codice = "RD", Descrizione = "Rimessa diretta", Tipo = "R", FineMese = "N", IVAPrimaScadenza = "N" });
         Post("api/CategorieClienti", new CategoriaClienti { Codice = "BAR", Descrizione = "Bar" });
         Post("api/TestateListini", new TestataListino { IDListino = "L1", Descrizione = "Listino base", IDAgente = "AG1" });
-        Post("api/Clienti", new Cliente { Codice = "C1", RagioneSociale = "Bar Sport", Agente = "AG2" });
-
         var add = Form<AddEditClientePage>("addeditcliente", "NEW|XXX");
         foreach (var value in new[] { "L1", "BAR", "RD", "AG1", "BPV", "BRT" }) Choose(add, value);
+        return add;
+    }
+
+    [Fact]
+    public void CustomersAreListedPerAgentAddedEditedWithTheirAddressesAndDeleted()
+    {
+        Post("api/Clienti", new Cliente { Codice = "C1", RagioneSociale = "Bar Sport", Agente = "AG2" });
+
+        var add = CustomerForm();
         Save(add, "clienti/0", ("Codice", "C2"), ("RagioneSociale", "Caffè Roma"), ("Localita", "Pavia"));
         var saved = Get<Cliente>("api/Clienti/C2");
         Assert.Equal(("AG1", "L1", "BPV", "BRT", "Pavia"), (saved.Agente, saved.IDListino, saved.Banca, saved.Corriere, saved.Localita));
@@ -84,14 +91,30 @@ public class AnagraficheTests : RecordPageTests
     }
 
     [Fact]
-    public void CustomerFormRefusesAnEmptyNameAndAddressFormAnEmptyName()
+    public void AnAgentUserSeesOnlyItsOwnCustomers()
+    {
+        Post("api/Clienti", new Cliente { Codice = "C1", RagioneSociale = "Bar Sport", Agente = "AG1" });
+        Post("api/Clienti", new Cliente { Codice = "C2", RagioneSociale = "Caffè Roma", Agente = "AG2" });
+        LogInAsAgent();
+        var list = Render<ClientiPage>(p => p.Add(x => x.ParameterID, "0"));
+        ShowsAll(list, "Bar Sport");
+        Assert.DoesNotContain("Caffè Roma", list.Markup);
+    }
+
+    [Fact]
+    public void CustomerFormRefusesAnEmptyNameOrATakenCodeAndAddressFormAnEmptyName()
     {
         Post("api/Clienti", new Cliente { Codice = "C1", RagioneSociale = "Bar Sport" });
-        var add = Form<AddEditClientePage>("addeditcliente", "NEW|XXX");
+        var add = CustomerForm();
         add.Set("input[name=Codice]", "C2");
         add.SubmitForm();
         add.WaitForAssertion(() => Assert.Contains("La ragione sociale non deve essere vuota", add.Markup));
         Assert.Single(Get<List<Cliente>>("api/Clienti/GetAll/**"));
+        add.Set("input[name=Codice]", "C1");
+        add.Set("input[name=RagioneSociale]", "Bar Centrale");
+        add.SubmitForm();
+        add.WaitForAssertion(() => Assert.Contains("Errore immissione Cliente: Bar Centrale", add.Markup));
+        Assert.Equal("Bar Sport", Get<Cliente>("api/Clienti/C1").RagioneSociale);
 
         var address = Form<AddEditIndirizzoPage>("addeditclienteindirizzo", "NEW|C1|XXXX");
         address.Set("input[name=CodiceIndirizzo]", "1");
@@ -222,7 +245,6 @@ public class AnagraficheTests : RecordPageTests
     [Fact]
     public void FreshArticlesAreLinkedToTheirArticleListedAddedEditedAndDeleted()
     {
-        LogInAsAgentUser();
         Supplier("F1", "Caseificio Alpino");
         Supplier("F2", "Latteria Sociale");
         Article("BITTO", "Bitto DOP", "F1");
@@ -257,7 +279,6 @@ public class AnagraficheTests : RecordPageTests
     [Fact]
     public void FreshArticleFormRefusesAMissingArticle()
     {
-        LogInAsAgentUser();
         Supplier("F1", "Caseificio Alpino");
         var add = Form<AddEditArticoloFrescoPage>("addeditarticolofresco", "NEW|F1|XXX");
         add.Set("input[placeholder='Pz. x Conf.']", "6");
@@ -271,7 +292,6 @@ public class AnagraficheTests : RecordPageTests
     [Fact]
     public void ShoppingListArticlesAreListedAddedEditedAndDeleted()
     {
-        LogInAsAgentUser();
         Supplier("F1", "Caseificio Alpino");
         Article("BITTO", "Bitto DOP", "F1");
         Article("CASERA", "Valtellina Casera", "F1");
@@ -299,7 +319,6 @@ public class AnagraficheTests : RecordPageTests
     [Fact]
     public void ShoppingListArticleFormRefusesAnEmptyVariant()
     {
-        LogInAsAgentUser();
         Supplier("F1", "Caseificio Alpino");
         Article("CASERA", "Valtellina Casera", "F1");
         var add = Form<AddEditArticoloSpesaPage>("addeditarticolospesa", "NEW|XXX|VVV");

@@ -123,6 +123,9 @@ public class DDTTests : DataServiceContext
         var ddt = Get<List<Models.DDTVendita>>($"api/DDTVendita/GetAll/**|**|{ieri:yyyy-MM-dd}|{Today}");
         Assert.Equal(["AG1 1 MOZ 2x6-0% iva 4", "AG1 2 MOZ 1x6-0% iva 4; RIC 4x6-0% iva 4", "AG2 3 RIC 7x6-0% iva 4"],
             ddt.Select(d => $"{d.CodiceAgente} {d.Numero} {Righe(d)}").Order());
+
+        var opened = Render<AddEditDDTVendita>(p => p.Add(x => x.ParameterID, $"EDIT|AG2|{DateTime.Today.Year}|3|{Today}|{Today}"));
+        opened.WaitForAssertion(() => Assert.Contains("RIC", opened.Find("tr.e-row").TextContent));
     }
 
     void DDT(string numero, string agente, string cliente, DateTime data, params (string Articolo, double Qta)[] righe) =>

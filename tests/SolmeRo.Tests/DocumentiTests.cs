@@ -75,15 +75,21 @@ public class DocumentiTests : DataServiceContext
         add.WaitForAssertion(() => Assert.NotNull(add.Find("input[value='42']")));
         add.Set("form select", "AG1");
         AddRow(add, "LAT1", "10");
-        AddRow(add, "BUR1", "4");
+        // The second row goes to the other agent AG2.
+        add.Press("button[title='Aggiungi Riga']");
+        add.Set("input[placeholder='Cerca x Codice']", "BUR1");
+        add.Set("input[placeholder=Quantita]", "4");
+        add.Set(".e-dialog input[role=switch]", true);
+        InvokeOn(add, a => a.FindAll(".e-dialog select").Single(s => s.QuerySelector("option[value=AG2]") != null).Change("AG2"));
+        add.PressButton("OK");
         add.PressButton("Annulla");
         add.SubmitForm();
         Eventually(() => Uri.EndsWith("/documentiagenti/2000-01-01|2000-01-31"));
 
         var saved = Get<DocumentoAgente>($"api/DocumentiAgenti/{Anno}/42");
         Assert.Equal("AG1", saved.CodiceAgente);
-        Assert.Equal([(1000, "LAT1", 10.0, 1.5, 4.0), (2000, "BUR1", 4.0, 2.0, 10.0)],
-            saved.Righe.Select(r => (r.NumeroRiga, r.IDArticolo, r.Quantita, r.Prezzo, r.AliquotaIVA)));
+        Assert.Equal([(1000, "LAT1", 10.0, 1.5, 4.0, "AG1"), (2000, "BUR1", 4.0, 2.0, 10.0, "AG2")],
+            saved.Righe.Select(r => (r.NumeroRiga, r.IDArticolo, r.Quantita, r.Prezzo, r.AliquotaIVA, r.IDMagazzino)));
         Assert.Equal((23.0, 1.4, 24.4), (saved.Merce, saved.IVA, saved.Valore));
 
         var edit = Render<AddEditDocumentoAgentePage>(p => p.Add(x => x.ParameterID, $"EDIT|{Anno}|42|2000-01-01|2000-01-31"));

@@ -92,6 +92,7 @@ public class OrdiniTests : DataServiceContext
             add.PressButton("OK");
         }
         add.PressButton("Annulla");
+        add.WaitForAssertion(() => Assert.Contains("Mozzarella 125g", add.Find("tr.e-row").TextContent));
         add.SubmitForm();
         Eventually(() => Uri.EndsWith("/ordinifresco"));
         var ordine = Assert.Single(Ordini());

@@ -1027,6 +1027,9 @@ namespace SolmeRo.Components.Pages.Reserved.OrdiniFresco
                 b.AddAttribute(1, "Value", "Codice");
                 b.AddAttribute(2, "Text", "Descrizione");
                 b.CloseComponent();
+                b.OpenComponent<DropDownListEvents<string, ArticoloFresco>>(3);
+                b.AddAttribute(4, "ValueChange", EventCallback.Factory.Create<Syncfusion.Blazor.DropDowns.ChangeEventArgs<string, ArticoloFresco>>(this, ArticoloValueChangeHandler));
+                b.CloseComponent();
             };
 
             RenderFragment<EditContext> contenutoForm = contesto => b =>

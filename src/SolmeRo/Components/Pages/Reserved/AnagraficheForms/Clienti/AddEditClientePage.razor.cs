@@ -198,6 +198,9 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Clienti
             if (strMsgError != "")
             {
                 ErrorDialogVisibility = true;
+                // This is an async void handler, so the re-render is requested explicitly to make
+                // the dialog appear after the awaited call.
+                StateHasChanged();
             }
             else
             {

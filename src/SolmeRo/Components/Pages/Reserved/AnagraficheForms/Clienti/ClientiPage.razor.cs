@@ -15,8 +15,8 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Clienti;
 
 /// <summary>
 /// Customer list. ParameterID is the agent whose customers are shown, as AddEditClientePage sends
-/// it back ("clienti/" + agent code): "0" (the administrator's code, and what an agent user "U" is
-/// sent back with), "**", "*ALL*" or nothing list every customer.
+/// it back ("clienti/" + agent code): "0" (what an office user "U" is sent back with), "**",
+/// "*ALL*" or nothing list every customer. An agent user "A" always sees its own customers.
 /// </summary>
 [Layout(typeof(AnagraficheLayout))]
 [Route("/clienti/{*ParameterID}")]
@@ -306,6 +306,8 @@ public class ClientiPage : ComponentBase
 
         var agente = (ParameterID ?? string.Empty).Trim().Trim('/');
         CodiceAgenteFilter = agente is "" or "0" or "**" or "*ALL*" ? "**" : agente;
+        if (UserRole == "A")
+            CodiceAgenteFilter = CodiceUtente;
 
         await LoadClienti();
     }
