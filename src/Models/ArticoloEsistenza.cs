@@ -109,9 +109,11 @@ namespace Models
             }
         }
 
+        private Articolo? _art;
+
         /// <summary>
-        /// Starts as an empty Articolo, so the computed properties can be read on a fresh instance.
+        /// Reads as an empty Articolo while none is set, so the computed properties can be read on a fresh instance.
         /// </summary>
-        public virtual Articolo Art { get; set; } = new Articolo();
+        public virtual Articolo Art { get => _art ?? new Articolo(); set => _art = value; }
     }
 }
