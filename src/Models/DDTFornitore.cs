@@ -45,9 +45,9 @@ namespace Models
         public double TotaleDDT { get; set; }
 
         /// <summary>
-        /// Fornitore and Righe start non-null on a fresh header.
+        /// Righe starts non-null on a fresh header; Fornitore starts unset and is loaded by key.
         /// </summary>
-        public virtual Fornitore Fornitore { get; set; } = new Fornitore();
+        public virtual Fornitore Fornitore { get; set; } = null!;
 
         public virtual ICollection<DettaglioDDTFornitore> Righe { get; set; } = new List<DettaglioDDTFornitore>();
     }
