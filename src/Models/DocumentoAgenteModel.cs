@@ -26,7 +26,7 @@ public class DocumentoAgente
     [Required()]
     [ForeignKey("Agente")]
     public string CodiceAgente { get; set; } = string.Empty;
-    public virtual Agente Agente { get; set; } = new();
+    public virtual Agente Agente { get; set; } = null!;
 
     public virtual ICollection<DettaglioDocumentoAgente> Righe { get; set; } = new List<DettaglioDocumentoAgente>();
 
