@@ -94,6 +94,10 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
                 catch (Exception ex)
                 {
                     string s1 = ex.Message;
+                    SelectedRK = new Agente();
+                    fAddRecord = true;
+                    MsgError = "Errore lettura agente: " + s1;
+                    ErrorDialogVisibility = true;
                 }
 
             }
