@@ -71,6 +71,10 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
         /// route keys.
         /// </summary>
         public bool fAddRecord = true;
+        /// <summary>
+        /// Key path of the record loaded in edit mode, as "agent/article/yyyy-MM-dd".
+        /// </summary>
+        private string OriginalKeyPath = string.Empty;
         #endregion
         #region Injection
         [Inject] private IJSRuntime JS { get; set; }
@@ -443,13 +447,14 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
                     if (ExistingRK.Data.ToString("yyyy-MM-dd") == array_param[3])
                     {
                         fAddRecord = false;
+                        OriginalKeyPath = $"{ExistingRK.IDMagazzino}/{ExistingRK.IDArticolo}/{ExistingRK.Data.ToString("yyyy-MM-dd")}";
                         SelectedRK = new ArticoloInventario();
                         // SelectedRK gets its own copy of the loaded values, separate from the
                         // object returned by the API.
                         Helpers.MapHelper.CopyPropertiesTo<ArticoloInventario, ArticoloInventario>(ExistingRK, SelectedRK);
 
                         var thisarticolo = ArrayArticoli.Where(a => a.ID == ExistingRK.IDArticolo).FirstOrDefault() ?? new Articolo();
-                        ExistingRK.DescrizioneArticolo = thisarticolo.ID + "|" + thisarticolo.Descrizione;
+                        SelectedRK.DescrizioneArticolo = thisarticolo.Descrizione;
                         // Both units come straight from the article. When IDUm1 and IDUm2 hold the
                         // same code, only one entry is offered, so "PZ" and "PZ" give a single
                         // "PZ".
@@ -606,8 +611,8 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
                 try
                 {
                     // Update addresses the record by warehouse, article and date as yyyy-MM-dd.
-                    // Editing any of those three fields changes which record the PUT targets.
-                    var updateresult = await Http.PutAsJsonAsync($"api/ArticoliInventario/{SelectedRK.IDMagazzino}/{SelectedRK.IDArticolo}/{SelectedRK.Data.ToString("yyyy-MM-dd")}", SelectedRK);
+                    // The key used is the one of the record loaded at start, whatever is edited.
+                    var updateresult = await Http.PutAsJsonAsync($"api/ArticoliInventario/{OriginalKeyPath}", SelectedRK);
                     if (!updateresult.IsSuccessStatusCode)
                     {
                         MsgError = "Errore aggiornamento Inventario: " + SelectedRK.DescrizioneArticolo;
