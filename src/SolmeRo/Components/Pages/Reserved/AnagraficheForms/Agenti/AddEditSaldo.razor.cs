@@ -254,6 +254,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
                                             input.AddComponentParameter(110, "Value", SelectedRK.Mese);
                                             input.AddComponentParameter(111, "ValueChanged", EventCallback.Factory.Create<short>(this, value => SelectedRK.Mese = value));
                                             input.AddComponentParameter(112, "ValueExpression", (System.Linq.Expressions.Expression<Func<short>>)(() => SelectedRK.Mese));
+                                            input.AddComponentParameter(113, "Enabled", fAddRecord);
                                             input.CloseComponent();
                                         }));
                                         field.CloseComponent();
@@ -529,8 +530,8 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
                 try
                 {
                     // Update addresses the record by code, year and month from SelectedRK;
-                    // changing the month in the form therefore targets a different record than the
-                    // one loaded.
+                    // the month field is read-only in edit mode, so this is the record that was
+                    // loaded.
                     var response = await Http.PutAsJsonAsync("api/SaldiAgenti/" + SelectedRK.CodiceAgente + "/" + SelectedRK.Anno.ToString() + "/" + SelectedRK.Mese.ToString(), SelectedRK);
                     if (!response.IsSuccessStatusCode)
                     {
