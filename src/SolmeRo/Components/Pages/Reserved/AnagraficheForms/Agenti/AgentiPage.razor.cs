@@ -420,6 +420,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
             if (this.SelectedRows.Count > 0)
             {
                 RemoveDialogVisibility = true;
+                await InvokeAsync(StateHasChanged);
             }
         }
 
@@ -526,6 +527,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
                 // The dialog opens only with a selection. The OK handler then uses the
                 // SelectedRows read here.
                 PrintECSinteticoDialogVisibility = true;
+                await InvokeAsync(StateHasChanged);
 
             }
         }
@@ -549,9 +551,19 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
 
             // Path order is codes/start/end/PDF. The response is read as a string and handed
             // unchanged to saveAsFile.
-            string strPDF = await Http.GetStringAsync("/api/Agenti/GetECSintetico/" + crediti + "/" +
+            string strPDF;
+            try
+            {
+                strPDF = await Http.GetStringAsync("/api/Agenti/GetECSintetico/" + crediti + "/" +
                                                        dtStart.ToString("yyyy-MM-dd") + "/" +
                                                        dtEnd.ToString("yyyy-MM-dd") + "/PDF");
+            }
+            catch (Exception)
+            {
+                PrintWaitVisible = false;
+                await InvokeAsync(StateHasChanged);
+                return;
+            }
 
 
             // The spinner is cleared before saving the file, so it disappears even if the
@@ -584,7 +596,17 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
             await InvokeAsync(StateHasChanged);
 
             // The whole agent list report comes back as a string payload for saveAsFile.
-            string strPDF = await Http.GetStringAsync("/api/Agenti/GetListReport/PDF");
+            string strPDF;
+            try
+            {
+                strPDF = await Http.GetStringAsync("/api/Agenti/GetListReport/PDF");
+            }
+            catch (Exception)
+            {
+                PrintWaitVisible = false;
+                await InvokeAsync(StateHasChanged);
+                return;
+            }
 
             PrintWaitVisible = false;
 
@@ -615,6 +637,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
             await Grid.ClearSelectionAsync();
 
             RemoveDialogVisibility = false;
+            await InvokeAsync(StateHasChanged);
         }
 
         private async void RemoveDlgSiButtonClick(Microsoft.AspNetCore.Components.Web.MouseEventArgs args)
