@@ -312,7 +312,15 @@ public class AnticipiPage : ComponentBase
 		// the device culture can read back.
 		DataInizialeFilter = DateTime.Parse(ParameterChunks[1]);
 		DataFinaleFilter = DateTime.Parse(ParameterChunks[2]);
-		var agente = await Http.GetFromJsonAsync<Models.Agente>("api/Agenti/" + ParameterChunks[0]);
+		Models.Agente agente = null;
+		try
+		{
+			agente = await Http.GetFromJsonAsync<Models.Agente>("api/Agenti/" + ParameterChunks[0]);
+		}
+		catch (Exception exx)
+		{
+			var msg = exx.Message;
+		}
 		SelectedAgente = agente ?? new Models.Agente();
 
 		await ApplyFilter();
@@ -388,6 +396,7 @@ public class AnticipiPage : ComponentBase
 		{
 			RemoveDialogVisibility = true;
 		}
+		await InvokeAsync(() => StateHasChanged());
 	}
 
 	private void ErrorDlgOKButtonClick()
@@ -400,6 +409,7 @@ public class AnticipiPage : ComponentBase
 		// selection.
 		await this.Grid.ClearSelectionAsync();
 		RemoveDialogVisibility = false;
+		await InvokeAsync(() => StateHasChanged());
 	}
 
 	/// <summary>
