@@ -343,7 +343,16 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
             // Split on an empty ParameterID still yields one empty element, so index 0 never
             // throws; the request then targets "api/Agenti/" with no code.
             string[] StrArgs = ParameterID.Split("|");
-            Agente? data = await Http.GetFromJsonAsync<Agente>("api/Agenti/" + StrArgs[0]);
+            Agente? data = null;
+            try
+            {
+                data = await Http.GetFromJsonAsync<Agente>("api/Agenti/" + StrArgs[0]);
+            }
+            catch (Exception ex)
+            {
+                MsgError = ex.Message;
+                ErrorDialogVisibility = true;
+            }
             // A null body falls back to an empty agent so the title and later URLs do not
             // dereference null.
             SelectedAgente = data ?? new Agente();
@@ -387,6 +396,8 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
             {
                 string tmp = ex.Message;
                 Array_Esistenze = new List<ArticoloEsistenza>();                
+                MsgError = tmp;
+                ErrorDialogVisibility = true;
             }
             // InvokeAsync marshals the re-render to the renderer's context, since this can run
             // from a click continuation.
@@ -412,9 +423,21 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
             // runs.
             await InvokeAsync(StateHasChanged);
             // The response is read as a string and passed unchanged to the saveAsFile script, so
-            // its encoding must match what that script expects. A failing request throws here,
-            // before the spinner is hidden.
-            string strPDF = await Http.GetStringAsync("/api/ArticoliEsistenza/GetListaCarico/"+ SelectedAgente.Codice);
+            // its encoding must match what that script expects. A failing request hides the
+            // spinner and shows the error message.
+            string strPDF;
+            try
+            {
+                strPDF = await Http.GetStringAsync("/api/ArticoliEsistenza/GetListaCarico/"+ SelectedAgente.Codice);
+            }
+            catch (Exception ex)
+            {
+                PrintWaitVisible = false;
+                MsgError = ex.Message;
+                ErrorDialogVisibility = true;
+                await InvokeAsync(StateHasChanged);
+                return;
+            }
             PrintWaitVisible = false;
             await InvokeAsync(StateHasChanged);
             try
@@ -432,7 +455,19 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
             await InvokeAsync(StateHasChanged);
             // Uses the same positive-only flag as the grid filter, so the report follows the last
             // checkbox state, which may differ from the rows shown.
-            string strPDF = await Http.GetStringAsync("/api/ArticoliEsistenza/GetEsistenzaValorizzata/" + SelectedAgente.Codice+"/"+ fOnlyGreaterThanZero.ToString());
+            string strPDF;
+            try
+            {
+                strPDF = await Http.GetStringAsync("/api/ArticoliEsistenza/GetEsistenzaValorizzata/" + SelectedAgente.Codice+"/"+ fOnlyGreaterThanZero.ToString());
+            }
+            catch (Exception ex)
+            {
+                PrintWaitVisible = false;
+                MsgError = ex.Message;
+                ErrorDialogVisibility = true;
+                await InvokeAsync(StateHasChanged);
+                return;
+            }
             PrintWaitVisible = false;
             await InvokeAsync(StateHasChanged);
             try
@@ -456,6 +491,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
         {
             await Grid.ClearSelectionAsync();
             RicalcoloDialogVisibility = false;
+            await InvokeAsync(StateHasChanged);
         }
 
         /// <summary>
@@ -468,10 +504,22 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
             CalcoloEsistenzeWaitVisible =true;
             // The inventory choice travels as "S" or "N" in the URL path.
             string tmp = fGeneraInventario ? "S" : "N";
-            var data = await Http.GetFromJsonAsync<bool>("api/ArticoliEsistenza/RicalcolaEsistenza/" + SelectedAgente.Codice+"/" + tmp);
-            // No StateHasChanged follows this assignment; a false result leaves the list as it was
-            // and shows no message.
+            bool data;
+            try
+            {
+                data = await Http.GetFromJsonAsync<bool>("api/ArticoliEsistenza/RicalcolaEsistenza/" + SelectedAgente.Codice+"/" + tmp);
+            }
+            catch (Exception ex)
+            {
+                CalcoloEsistenzeWaitVisible = false;
+                MsgError = ex.Message;
+                ErrorDialogVisibility = true;
+                await InvokeAsync(StateHasChanged);
+                return;
+            }
+            // A false result leaves the list as it was and shows no message.
             CalcoloEsistenzeWaitVisible=false;
+            await InvokeAsync(StateHasChanged);
             if (data==true)
             {
                 await ApplyFilter();
