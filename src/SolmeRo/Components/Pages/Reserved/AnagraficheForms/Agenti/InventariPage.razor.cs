@@ -485,6 +485,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
                 // The confirmation dialog opens only when at least one row is selected. With none
                 // selected the click does nothing.
                 RemoveDialogVisibility = true;
+                await InvokeAsync(StateHasChanged);
             }
         }
 
@@ -497,7 +498,17 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
             PrintWaitVisible = true;
             await InvokeAsync(StateHasChanged);
             //Effettua la stampa
-            string strPDF = await Http.GetStringAsync("/api/ArticoliInventario/GetListaInventario/" + SelectedAgente.Codice + "/" + DataInizialeFilter.ToString("yyyy-MM-dd") + "/" + DataFinaleFilter.ToString("yyyy-MM-dd"));
+            string strPDF;
+            try
+            {
+                strPDF = await Http.GetStringAsync("/api/ArticoliInventario/GetListaInventario/" + SelectedAgente.Codice + "/" + DataInizialeFilter.ToString("yyyy-MM-dd") + "/" + DataFinaleFilter.ToString("yyyy-MM-dd"));
+            }
+            catch (Exception)
+            {
+                PrintWaitVisible = false;
+                await InvokeAsync(StateHasChanged);
+                return;
+            }
 
             // The spinner is hidden as soon as the response arrives, before the file is handed to
             // the browser.
@@ -529,6 +540,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
             // Remove starts from no selection.
             await Grid.ClearSelectionAsync();
             RemoveDialogVisibility = false;
+            await InvokeAsync(StateHasChanged);
         }
 
         private async void RemoveDlgSiButtonClick(Microsoft.AspNetCore.Components.Web.MouseEventArgs args)
