@@ -142,6 +142,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
         {
             await Grid.ClearSelectionAsync();
             RemoveDialogVisibility = false;
+            await InvokeAsync(StateHasChanged);
         }
 
 
