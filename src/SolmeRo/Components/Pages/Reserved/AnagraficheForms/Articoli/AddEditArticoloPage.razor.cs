@@ -119,6 +119,10 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Articoli
                 catch (Exception e)
                 {
                     var msg = e.Message;
+                    MsgError = "Errore lettura Articolo: " + msg;
+                    ErrorDialogVisibility = true;
+                    SelectedRK = new Articolo();
+                    fAddRecord = true;
                 }
             }
             else
