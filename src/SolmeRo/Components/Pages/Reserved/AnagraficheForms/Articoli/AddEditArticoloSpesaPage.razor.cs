@@ -352,6 +352,8 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Articoli
                 catch (Exception exp)
                 {
                     var msg = exp.Message;
+                    SelectedRK = new Models.ArticoloSpesa();
+                    fAddRecord = true;
                 }
             }
             else
@@ -437,6 +439,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Articoli
             if (MsgError != "")
             {
                 ErrorDialogVisibility = true;
+                await InvokeAsync(StateHasChanged);
             }
             else
             {
