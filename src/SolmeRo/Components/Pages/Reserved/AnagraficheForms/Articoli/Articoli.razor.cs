@@ -545,6 +545,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Articoli
             {
                 RemoveDialogVisibility = true;
             }
+            await InvokeAsync(StateHasChanged);
         }
 
         /// <summary>
@@ -564,6 +565,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Articoli
             // selection.
             await Grid.ClearSelectionAsync();
             RemoveDialogVisibility = false;
+            await InvokeAsync(StateHasChanged);
         }
 
         // Dialog remove conferma
@@ -618,8 +620,14 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Articoli
                 else
                 {
                     // Ricarica la lista rispetto al fornitore selezionato
-                    var conti = await Http.GetFromJsonAsync<List<Articolo>>($"api/Articoli/GetAll/{CodiceFornitoreFilter}");
-                    Array_Articoli = conti ?? new List<Articolo>();
+                    try
+                    {
+                        var conti = await Http.GetFromJsonAsync<List<Articolo>>($"api/Articoli/GetAll/{CodiceFornitoreFilter}");
+                        Array_Articoli = conti ?? new List<Articolo>();
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
             }
             // The re-render also runs when no rows were captured, so closing the dialog is always
@@ -638,7 +646,17 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Articoli
 
                 // The report comes back as a string and is handed unchanged to the page's
                 // saveAsFile script function, along with the file name.
-                string strPDF = await Http.GetStringAsync($"/api/Articoli/GetListReport/{CodiceFornitoreFilter}/PDF");
+                string strPDF;
+                try
+                {
+                    strPDF = await Http.GetStringAsync($"/api/Articoli/GetListReport/{CodiceFornitoreFilter}/PDF");
+                }
+                catch (Exception)
+                {
+                    PrintWaitVisible = false;
+                    await InvokeAsync(StateHasChanged);
+                    return;
+                }
 
                 // The print spinner is hidden before the save call, so the script call runs after
                 // the wait indicator is gone.
