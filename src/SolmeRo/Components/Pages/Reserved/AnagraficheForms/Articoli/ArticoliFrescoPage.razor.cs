@@ -408,6 +408,7 @@ public class ArticoliFrescoPage : ComponentBase
         {
             RemoveDialogVisibility = true;
         }
+        await InvokeAsync(StateHasChanged);
     }
 
     private void ErrorDlgOKButtonClick()
@@ -420,6 +421,7 @@ public class ArticoliFrescoPage : ComponentBase
         // Declining also clears the checked rows, so they are not carried into a later removal.
         await Grid.ClearSelectionAsync();
         RemoveDialogVisibility = false;
+        await InvokeAsync(StateHasChanged);
     }
 
     private async void RemoveDlgSiButtonClick(MouseEventArgs args)
