@@ -368,6 +368,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Articoli
             if (SelectedRows.Count > 0)  //Se rimozione selezionato almeno un record...
             {
                 RemoveDialogVisibility = true; //chiedere conferma di rimozione
+                StateHasChanged();
             }
         }
 
@@ -383,6 +384,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Articoli
             // Cancelling also clears the checkboxes, so the next removal starts from an empty
             // selection.
             RemoveDialogVisibility = false;
+            StateHasChanged();
         }
 
         private async void RemoveDlgSiButtonClick(Microsoft.AspNetCore.Components.Web.MouseEventArgs args)
@@ -446,8 +448,16 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Articoli
                     else
                     {
                         // Riaggiorna l'elenco della grid
-                        var resultGetData = await Http.GetFromJsonAsync<List<ArticoloSpesa>?>($"api/ArticoliSpesa/GetAll");
-                        Array_ArticoliSpesa = resultGetData ?? new List<ArticoloSpesa>();
+                        try
+                        {
+                            var resultGetData = await Http.GetFromJsonAsync<List<ArticoloSpesa>?>($"api/ArticoliSpesa/GetAll");
+                            Array_ArticoliSpesa = resultGetData ?? new List<ArticoloSpesa>();
+                        }
+                        catch (Exception ex)
+                        {
+                            MsgError = "Errore lettura Articoli Spesa: " + ex.Message;
+                            ErrorDialogVisibility = true;
+                        }
                     }
                 }
             }
