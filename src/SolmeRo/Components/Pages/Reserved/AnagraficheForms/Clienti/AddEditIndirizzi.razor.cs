@@ -58,6 +58,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Clienti
         public Models.ClienteIndirizzo SelectedRK { get; set; } = new Models.ClienteIndirizzo();
         public String CodiceCliente = String.Empty;
         public bool fAddRecord = true;
+        private string LoadedCodiceIndirizzo = string.Empty;
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -247,7 +248,16 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Clienti
 
                 // A null body is replaced by an empty record, which then fails the key match
                 // below, so the page falls back to add mode.
-                Models.ClienteIndirizzo record = await Http.GetFromJsonAsync<Models.ClienteIndirizzo>("api/ClientiIndirizzi/" + array_param[1] + "/" + array_param[2]) ?? new Models.ClienteIndirizzo();
+                // A failed request is treated the same way.
+                Models.ClienteIndirizzo record;
+                try
+                {
+                    record = await Http.GetFromJsonAsync<Models.ClienteIndirizzo>("api/ClientiIndirizzi/" + array_param[1] + "/" + array_param[2]) ?? new Models.ClienteIndirizzo();
+                }
+                catch (System.Net.Http.HttpRequestException)
+                {
+                    record = new Models.ClienteIndirizzo();
+                }
 
                 // Edit mode is used only when the returned record carries the same client and
                 // address codes that were requested. Any other result leaves the page adding a new
@@ -255,6 +265,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Clienti
                 if (record != null && record.CodiceCliente == array_param[1] && record.CodiceIndirizzo == array_param[2])
                 {
                     fAddRecord = false;
+                    LoadedCodiceIndirizzo = record.CodiceIndirizzo;
                     // Properties are copied into the existing SelectedRK instead of replacing it,
                     // so the form keeps the same model instance it was given.
                     Helpers.MapHelper.CopyPropertiesTo(record, SelectedRK);
@@ -322,9 +333,9 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Clienti
                 // Aggiorna Record
                 try
                 {
-                    // An update is addressed by the client and address codes held in the record
-                    // loaded at start-up.
-                    var response = await Http.PutAsJsonAsync("api/ClientiIndirizzi/" + SelectedRK.CodiceCliente + "/" + SelectedRK.CodiceIndirizzo, SelectedRK);
+                    // An update is addressed by the client code held in the record and the address
+                    // code of the record loaded at start-up.
+                    var response = await Http.PutAsJsonAsync("api/ClientiIndirizzi/" + SelectedRK.CodiceCliente + "/" + LoadedCodiceIndirizzo, SelectedRK);
                     if (response.IsSuccessStatusCode == false)
                         MsgError = "Errore aggiornamento Indirizzo: " + SelectedRK.RagioneSociale;
                 }
