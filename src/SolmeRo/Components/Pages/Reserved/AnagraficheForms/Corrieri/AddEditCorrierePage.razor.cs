@@ -52,6 +52,8 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Corrieri
 
         public Corriere? SelectedRK { get; set; }
 
+        private string LoadedCodice = string.Empty;
+
 
         //============================ PAGE LAYOUT : BuildRenderTree () ====================================
         protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -331,7 +333,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Corrieri
             // ParameterID is split on "|": the first part "NEW" means a new record, anything else
             // means edit with the code in the second part. For example, "EDIT|ABC" loads code
             // "ABC". With no "|", reading array_param[1] throws, the catch below takes it,
-            // SelectedRK stays null and the spinner keeps showing.
+            // opens an empty form in add mode and shows the error dialog.
             if (array_param[0] != "NEW")
             {
                 // ciclo di elimimazione singolo apice inserito dall'utente
@@ -354,6 +356,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Corrieri
                     else
                     {
                         this.fAddRecord = false;
+                        LoadedCodice = emptyCorriere.Codice;
                         SelectedRK = new Corriere();
                         // The form binds to its own new instance, filled by copying properties
                         // from the loaded record.
@@ -363,6 +366,10 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Corrieri
                 catch (Exception ex)
                 {
                     string jsonstring = ex.Message;
+                    SelectedRK = new Corriere();
+                    this.fAddRecord = true;
+                    MsgError = "Errore lettura Corriere: " + jsonstring;
+                    ErrorDialogVisibility = true;
                 }
             }
             else
@@ -428,7 +435,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Corrieri
             {
                 try
                 {
-                    var retVal = await Http.PutAsJsonAsync($"api/Corrieri/{SelectedRK.Codice}", SelectedRK);
+                    var retVal = await Http.PutAsJsonAsync($"api/Corrieri/{LoadedCodice}", SelectedRK);
                     if (!retVal.IsSuccessStatusCode)
                         MsgError = "Errore aggiornamento Corriere: " + SelectedRK.RagioneSociale;
                 }
@@ -468,8 +475,8 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Corrieri
             // ===================== Costruttore
             public FluentValidator()
             {
-                // Codice is required, with at most 50 characters. It is also the key used in the
-                // PUT URL.
+                // Codice is required, with at most 50 characters. The code loaded for editing is
+                // the key used in the PUT URL.
                 RuleFor(Corriere => Corriere.Codice)
                     .NotEmpty()
                     .WithMessage("Il codice non deve essere vuoto")
