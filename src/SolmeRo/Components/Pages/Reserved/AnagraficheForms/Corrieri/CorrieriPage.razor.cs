@@ -336,6 +336,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Corrieri
             {
               this.RemoveDialogVisibility = true;
             }
+            await InvokeAsync(StateHasChanged);
         }
 
         private void ErrorDlgOKButtonClick()
@@ -349,6 +350,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Corrieri
             // selection.
             await Grid.ClearSelectionAsync();     
             this.RemoveDialogVisibility = false;
+            await InvokeAsync(StateHasChanged);
             
             
         }
@@ -407,7 +409,14 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Corrieri
                 {
                  
                  // The reload replaces the list so deleted rows vanish from the grid.
-                 this.Array_Corrieri = await Http.GetFromJsonAsync<List<Models.Corriere>>("api/Corrieri") ?? new List<Models.Corriere>();
+                 try
+                 {
+                     this.Array_Corrieri = await Http.GetFromJsonAsync<List<Models.Corriere>>("api/Corrieri") ?? new List<Models.Corriere>();
+                 }
+                 catch (Exception)
+                 {
+                     // If the reload fails, the current list stays on screen.
+                 }
                 }
                 
             }
