@@ -347,6 +347,8 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Fornitori
                 catch (Exception e)
                 {
                     string ErrMessage = e.Message;
+                    SelectedRK = new Models.Fornitore();
+                    fAddRecord = true;
                 }
 
             }
