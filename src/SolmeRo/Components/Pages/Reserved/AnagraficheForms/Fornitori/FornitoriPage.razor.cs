@@ -402,6 +402,7 @@ public class FornitoriPage : ComponentBase
         if (SelectedRows.Count > 0)
         {
             RemoveDialogVisibility = true;
+            await InvokeAsync(StateHasChanged);
         }
     }
 
@@ -412,6 +413,7 @@ public class FornitoriPage : ComponentBase
         if (SelectedRows.Count > 0)
         {
             InvertiStatoDialogVisibility = true;
+            await InvokeAsync(StateHasChanged);
         }
     }
     private void ErrorDlgOKButtonClick()
@@ -468,7 +470,15 @@ public class FornitoriPage : ComponentBase
             {
                 // The list is reloaded only when every update succeeded. After a failure the error
                 // dialog shows and the grid keeps the locally flipped values.
-                var _Temp = await Http.GetFromJsonAsync<List<Fornitore>>("api/Fornitori/GetAll/N");
+                List<Fornitore> _Temp = Array_Fornitori;
+                try
+                {
+                    _Temp = await Http.GetFromJsonAsync<List<Fornitore>>("api/Fornitori/GetAll/N");
+                }
+                catch (Exception ex)
+                {
+                    string error = ex.Message;
+                }
 
                 if (_Temp is not null)
                     Array_Fornitori = _Temp;
@@ -487,12 +497,14 @@ public class FornitoriPage : ComponentBase
         // Declining the dialog also clears the checked rows, both here and in the remove dialog.
         await Grid.ClearSelectionAsync();
         InvertiStatoDialogVisibility = false;
+        await InvokeAsync(StateHasChanged);
     }
     private async void RemoveDlgNoButtonClick()
     {
         await Grid.ClearSelectionAsync();
 
         RemoveDialogVisibility = false;
+        await InvokeAsync(StateHasChanged);
     }
 
     private async void RemoveDlgSiButtonClick(MouseEventArgs args)
@@ -539,7 +551,15 @@ public class FornitoriPage : ComponentBase
 
                 // The list is reloaded only when all deletes succeeded. Otherwise the grid keeps
                 // showing the old rows behind the error dialog.
-                var _Temp = await Http.GetFromJsonAsync<List<Fornitore>>("api/Fornitori/GetAll/N");
+                List<Fornitore> _Temp = Array_Fornitori;
+                try
+                {
+                    _Temp = await Http.GetFromJsonAsync<List<Fornitore>>("api/Fornitori/GetAll/N");
+                }
+                catch (Exception ex)
+                {
+                    string error = ex.Message;
+                }
 
                 if (_Temp is not null)
                     Array_Fornitori = _Temp;
