@@ -536,12 +536,20 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Listini
                     {
                         // Dati passati non corrispondono ad un Record esistenten
                         SelectedRK = new Listino();
+                        SelectedRK.IDListino = IDListinoParam;
+                        SelectedRK.Scaglione = 999999;
                         fAddRecord = true;
                     }
                 }
                 catch (Exception fwk)
                 {
                     string Messaggio = fwk.Message;
+                    SelectedRK = new Listino();
+                    SelectedRK.IDListino = IDListinoParam;
+                    SelectedRK.Scaglione = 999999;
+                    fAddRecord = true;
+                    MsgError = Messaggio;
+                    ErrorDialogVisibility = true;
                 }
             }
             else
