@@ -46,8 +46,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Listini
             if (array_param[0] != "NEW")
             {
                 // An id with no "|" leaves array_param with one element, so array_param[1] throws
-                // here and the exception is swallowed below, leaving SelectedRK null and the
-                // spinner showing.
+                // here and the error is reported below.
                 try
                 {
                     // Remove any single quotes from the parameter
@@ -74,9 +73,13 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Listini
                 }
                 catch (Exception err)
                 {
-                    // On any load failure SelectedRK stays null, so the page keeps showing the
-                    // loading spinner.
+                    // On any load failure an empty record is shown in add mode and the error
+                    // dialog reports the failure.
                     var errrr = err.Message;
+                    SelectedRK = new Models.TestataListino();
+                    fAddRecord = true;
+                    MsgError = "Errore caricamento Listino: " + errrr;
+                    ErrorDialogVisibility = true;
                 }
             }
             else
