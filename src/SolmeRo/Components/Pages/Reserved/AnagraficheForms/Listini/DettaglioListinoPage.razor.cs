@@ -65,8 +65,15 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Listini
 
             SetHttpTokenAndDb();
 
-            var QValue1 = await Http.GetFromJsonAsync<TestataListino>("api/TestateListini/" + ParameterID);
-            CurrentListino = (QValue1 != null) ? QValue1 : new TestataListino();
+            try
+            {
+                var QValue1 = await Http.GetFromJsonAsync<TestataListino>("api/TestateListini/" + ParameterID);
+                CurrentListino = (QValue1 != null) ? QValue1 : new TestataListino();
+            }
+            catch (Exception)
+            {
+                CurrentListino = new TestataListino();
+            }
 
             // Loads the items only after the header, so the title and grid come from the same
             // ParameterID.
@@ -245,7 +252,19 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Listini
 
                 // The report arrives as a string and is passed unchanged to the "saveAsFile" JS
                 // function as Listino.pdf.
-                var strPDF = await Http.GetStringAsync("/api/Listini/GetListiniReport/" + UserName + "/" + ParameterID + "/PDF");
+                var strPDF = "";
+                try
+                {
+                    strPDF = await Http.GetStringAsync("/api/Listini/GetListiniReport/" + UserName + "/" + ParameterID + "/PDF");
+                }
+                catch (Exception)
+                {
+                    PrintWaitVisible = false;
+                    MsgError = "Errore nella stampa del listino";
+                    ErrorDialogVisibility = true;
+                    await InvokeAsync(StateHasChanged);
+                    return;
+                }
 
                 PrintWaitVisible = false;
                 await InvokeAsync(StateHasChanged);
