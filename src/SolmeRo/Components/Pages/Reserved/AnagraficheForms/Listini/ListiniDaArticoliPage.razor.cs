@@ -405,9 +405,10 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Listini
         /// </summary>
         protected override async Task OnInitializedAsync()
         {
-            // Seeds the filter from the route. An empty route value is neither "**" nor null, so
-            // the else branch searches articles with an empty supplier code.
-            CodiceFornitoreFilter = ParameterID;
+            // Seeds the filter from the route. An empty route value keeps the "**" default, so
+            // no article search runs at startup.
+            if (!string.IsNullOrEmpty(ParameterID))
+                CodiceFornitoreFilter = ParameterID;
            
             SetHttpTokenAndDb();
             
@@ -537,17 +538,25 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Listini
                     gnz = "S";
                 }
                 // The percentage is formatted with the current culture. For example, 2.5 becomes
-                // "2,5" under an Italian culture, and the backend must parse the same form. The
-                // boolean result is not inspected, so the completion message appears whatever it
-                // returns. A thrown request leaves the spinner visible.
-                bool result = await Http.GetFromJsonAsync<bool>("api/TestateListini/GeneraListinoDaArticoli/"
+                // "2,5" under an Italian culture, and the backend must parse the same form. A
+                // false result or a failed request shows an error message instead of the
+                // completion message.
+                bool result = false;
+                try
+                {
+                    result = await Http.GetFromJsonAsync<bool>("api/TestateListini/GeneraListinoDaArticoli/"
                                                                 + CodiceFornitoreFilter + "/" + IDListinoDestinazione + "/" + PercentualeIncremento.ToString() + '/' + gnz);
+                }
+                catch (Exception)
+                {
+                    result = false;
+                }
 
                
 
                 GenerazioneWaitVisible = false;
 
-                MsgError = "Generazione Listino Terminata";
+                MsgError = result ? "Generazione Listino Terminata" : "Errore durante la Generazione del Listino";
                 ErrorDialogVisibility = true;
 
                 await InvokeAsync(StateHasChanged);
