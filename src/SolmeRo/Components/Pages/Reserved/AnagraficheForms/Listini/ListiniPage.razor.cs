@@ -525,9 +525,16 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Listini
             // The key is "user|filter", and an empty filter after the bar loads every list for the
             // user. For example, user "0" gives "api/TestateListini/GetAll/0|".
             string str = CodiceUtente + "|";
-            var ArrayFrom = await Http.GetFromJsonAsync<List<TestataListino>>("api/TestateListini/GetAll/"
-                + str);
-            Array_ListiniFrom = ArrayFrom ?? new List<TestataListino>();
+            try
+            {
+                var ArrayFrom = await Http.GetFromJsonAsync<List<TestataListino>>("api/TestateListini/GetAll/"
+                    + str);
+                Array_ListiniFrom = ArrayFrom ?? new List<TestataListino>();
+            }
+            catch (Exception)
+            {
+                Array_ListiniFrom = new List<TestataListino>();
+            }
 
             // The grid is filled only when the route supplied a filter. Otherwise it stays empty
             // until the user applies one.
@@ -662,6 +669,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Listini
             if (SelectedRows.Count > 0)
             {
                 RemoveDialogVisibility = true;
+                await InvokeAsync(StateHasChanged);
             }
         }
         /// <summary>
@@ -675,6 +683,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Listini
             if (SelectedRows.Count > 0)
             {
                 DuplicazioneListinoDialogVisibility = true;
+                await InvokeAsync(StateHasChanged);
             }
         }
 
@@ -711,11 +720,20 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Listini
                 // "B", 10 percent and zero prices give
                 // "api/TestateListini/GeneraListino/A/B/10/S". The percentage uses
                 // decimal.ToString with the current culture.
-                var Duplicato = await Http.GetFromJsonAsync<bool>("api/TestateListini/GeneraListino/"
-                    + IDListinoOrigine + "/"
-                    + SelectedRows[0].IDListino + "/"
-                    + PercentualeIncremento.ToString() + "/"
-                    + strZero);
+                try
+                {
+                    var Duplicato = await Http.GetFromJsonAsync<bool>("api/TestateListini/GeneraListino/"
+                        + IDListinoOrigine + "/"
+                        + SelectedRows[0].IDListino + "/"
+                        + PercentualeIncremento.ToString() + "/"
+                        + strZero);
+                }
+                catch (Exception)
+                {
+                    GenerazioneListinoWaitVisible = false;
+                    await InvokeAsync(StateHasChanged);
+                    return;
+                }
                 
                 GenerazioneListinoWaitVisible = false;
                     
@@ -730,6 +748,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Listini
             else
             {
                 DuplicazioneListinoDialogVisibility = false;
+                await InvokeAsync(StateHasChanged);
             }
         }
 
@@ -746,6 +765,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Listini
         {
             await Grid.ClearSelectionAsync();
             RemoveDialogVisibility = false;
+            await InvokeAsync(StateHasChanged);
         }
         private async void RemoveDlgSiButtonClick(MouseEventArgs args)
         {
