@@ -929,6 +929,7 @@ namespace SolmeRo.Components.Pages.Reserved.DDTFornitori
                         row.IDUm = CurrentRigaDDT.IDUm;
                         row.Quantita = CurrentRigaDDT.Quantita;
                         row.Prezzo= CurrentRigaDDT.Prezzo;
+                        row.Costo = CurrentRigaDDT.Costo;
                         row.IVA = CurrentRigaDDT.IVA;
                     }
                 }
@@ -952,9 +953,10 @@ namespace SolmeRo.Components.Pages.Reserved.DDTFornitori
         public async void RigaDDTDoubleClickHandler(RecordDoubleClickEventArgs<DettaglioDDTFornitore> args)
         {
             nAddEditRigaDDT = 2;
-            // CurrentRigaDDT is the very object held in SelectedRK.Righe, so edits typed in the
-            // dialog change the stored line even before OK, and Annulla does not undo them.
-            CurrentRigaDDT = args.RowData;
+            // CurrentRigaDDT is a copy of the line held in SelectedRK.Righe, so edits typed in the
+            // dialog reach the stored line only on OK, and Annulla discards them.
+            CurrentRigaDDT = new DettaglioDDTFornitore();
+            MapHelper.CopyPropertiesTo(args.RowData, CurrentRigaDDT);
             // The unit list is rebuilt for the line's article so the unit dropdown shows valid
             // choices; a line with no matching article gets two empty entries.
             SelectedArticolo = ArrayArticoli.Where(a => a.ID == CurrentRigaDDT.IDArticolo).FirstOrDefault() ?? new Models.Articolo();
