@@ -467,6 +467,7 @@ namespace SolmeRo.Components.Pages.Reserved.DDTFornitori
             // does nothing.
             if (SelectedRows.Count > 0)
                 RemoveDialogVisibility = true;
+            await InvokeAsync(StateHasChanged);
         }
         private void ErrorDlgOKButtonClick()
         {
@@ -478,6 +479,7 @@ namespace SolmeRo.Components.Pages.Reserved.DDTFornitori
             // empty selection.
             await Grid.ClearSelectionAsync();
             RemoveDialogVisibility = false;
+            await InvokeAsync(StateHasChanged);
         }
         private async void RemoveDlgSiButtonClick(MouseEventArgs args)
         {
@@ -531,8 +533,18 @@ namespace SolmeRo.Components.Pages.Reserved.DDTFornitori
                 PrintWaitVisible = true;
                 await InvokeAsync(StateHasChanged);
                 // The report comes back as a string and is handed unchanged to the saveAsFile
-                // JavaScript function. If this request throws, PrintWaitVisible stays true.
-                var strPDF = await Http.GetStringAsync("/api/DDTFornitori/GetReportDDT/" + SelectedRows[0].Anno.ToString() + "/" + SelectedRows[0].Numero);
+                // JavaScript function. If this request throws, the spinner is hidden and nothing is saved.
+                string strPDF;
+                try
+                {
+                    strPDF = await Http.GetStringAsync("/api/DDTFornitori/GetReportDDT/" + SelectedRows[0].Anno.ToString() + "/" + SelectedRows[0].Numero);
+                }
+                catch (Exception)
+                {
+                    PrintWaitVisible = false;
+                    await InvokeAsync(StateHasChanged);
+                    return;
+                }
                 PrintWaitVisible = false;
                 await InvokeAsync(StateHasChanged);
 
