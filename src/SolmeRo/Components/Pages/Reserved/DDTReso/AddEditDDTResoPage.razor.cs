@@ -366,9 +366,23 @@ namespace SolmeRo.Components.Pages.Reserved.DDTReso
         public void RigaDDTDoubleClickHandler(RecordDoubleClickEventArgs<DettaglioDDTReso> args)
         {
             nAddEditRigaDDT = 2;
-            // The dialog edits the grid's own row object, and the unit list is rebuilt from that
+            // The dialog edits a copy of the grid's row, and the unit list is rebuilt from that
             // row's article.
-            CurrentRigaDDT = args.RowData;
+            CurrentRigaDDT = new DettaglioDDTReso()
+            {
+                NumeroRiga = args.RowData.NumeroRiga,
+                TipoRiga = args.RowData.TipoRiga,
+                IDArticolo = args.RowData.IDArticolo,
+                Descrizione = args.RowData.Descrizione,
+                Aggiuntiva = args.RowData.Aggiuntiva,
+                IDUm = args.RowData.IDUm,
+                Quantita = args.RowData.Quantita,
+                Prezzo = args.RowData.Prezzo,
+                IVA = args.RowData.IVA,
+                IDMagazzino = args.RowData.IDMagazzino,
+                Anno = args.RowData.Anno,
+                Numero = args.RowData.Numero
+            };
             SelectedArticolo = ArrayArticoli.Where(a => a.ID == CurrentRigaDDT.IDArticolo).FirstOrDefault() ?? new Articolo();
             ArrayUM.Clear();
             CodiceDescrizione cd1 = new CodiceDescrizione()
@@ -447,7 +461,11 @@ namespace SolmeRo.Components.Pages.Reserved.DDTReso
                 {
                     // Integer division, so a gap of 3 between 2000 and 2003 gives 2001.
                     int Dif = (NrRigaSucc - NrRigaSelezionata) / 2;
-                    CurrentRigaDDT.NumeroRiga = NrRigaSelezionata + Dif;
+                    // With no free number in between, the new line goes after the last row.
+                    if (Dif == 0)
+                        CurrentRigaDDT.NumeroRiga = SelectedRK.Righe.Max(x => x.NumeroRiga) + 1000;
+                    else
+                        CurrentRigaDDT.NumeroRiga = NrRigaSelezionata + Dif;
                 }
 
             }
