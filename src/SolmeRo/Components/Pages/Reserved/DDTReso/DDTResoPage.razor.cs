@@ -521,6 +521,7 @@ namespace SolmeRo.Components.Pages.Reserved.DDTReso
             if (SelectedRows.Count > 0)
             {
                 this.RemoveDialogVisibility = true;
+                await InvokeAsync(StateHasChanged);
             }
 
         }
@@ -536,6 +537,7 @@ namespace SolmeRo.Components.Pages.Reserved.DDTReso
             // would otherwise stay checked across pages.
             await this.Grid.ClearSelectionAsync();
             this.RemoveDialogVisibility = false;
+            await InvokeAsync(StateHasChanged);
         }
 
         private async void RemoveDlgSiButtonClick(Microsoft.AspNetCore.Components.Web.MouseEventArgs args)
@@ -606,7 +608,17 @@ namespace SolmeRo.Components.Pages.Reserved.DDTReso
 
                 // The report is fetched as a string and passed unchanged to the browser-side
                 // saveAsFile function, which writes it out as the PDF.
-                string strPDF = await this.Http.GetStringAsync("/api/DDTReso/GetReportDDT/" + SelectedRows[0].Anno.ToString() + "/" + SelectedRows[0].Numero);
+                string strPDF;
+                try
+                {
+                    strPDF = await this.Http.GetStringAsync("/api/DDTReso/GetReportDDT/" + SelectedRows[0].Anno.ToString() + "/" + SelectedRows[0].Numero);
+                }
+                catch (Exception)
+                {
+                    this.PrintWaitVisible = false;
+                    await InvokeAsync(StateHasChanged);
+                    return;
+                }
 
                 // The spinner is hidden before saving, so it covers only the download from the
                 // server.
