@@ -406,9 +406,9 @@ namespace SolmeRo.Components.Pages.Reserved.DDTVendita
         public void RigaDDTDoubleClickHandler(Syncfusion.Blazor.Grids.RecordDoubleClickEventArgs<DettaglioDDTVendita> args)
         {
             nAddEditRigaDDT = 2;
-            // The grid row itself is the object being edited, so changes in the dialog show in the
-            // grid even when Annulla is pressed.
-            CurrentRigaDDT = args.RowData;
+            // The dialog edits a copy of the grid row, so changes reach the grid only through OK.
+            CurrentRigaDDT = new DettaglioDDTVendita();
+            MapHelper.CopyPropertiesTo(args.RowData, CurrentRigaDDT);
 
             SelectedArticolo=ArrayArticoli.Where(a=>a.ID== CurrentRigaDDT.IDArticolo).FirstOrDefault()??new Articolo();
 
@@ -459,8 +459,7 @@ namespace SolmeRo.Components.Pages.Reserved.DDTVendita
                 // A new line gets a NumeroRiga halfway between the first selected row and the next
                 // higher one, so it sorts in between; e.g. selected 2000, next 3000 gives 2500.
                 // With no higher row it goes 1000 past the selected one. Gaps shrink on each
-                // insert: between 2000 and 2001 the integer halving gives 2000 again, a duplicate
-                // number.
+                // insert: when no gap is left, the new line goes after the last one.
                 int nRiga = GridRigheDDT.SelectedRecords[0].NumeroRiga;
                 int nSucc = nRiga;
                 foreach (DettaglioDDTVendita dd in SelectedRK.Righe)
@@ -488,7 +487,10 @@ namespace SolmeRo.Components.Pages.Reserved.DDTVendita
                 else
                 {
                     int diff = (nSucc - nRiga) / 2;
-                    CurrentRigaDDT.NumeroRiga = nRiga + diff;
+                    if (diff == 0)
+                        CurrentRigaDDT.NumeroRiga = SelectedRK.Righe.Max(x => x.NumeroRiga) + 1000;
+                    else
+                        CurrentRigaDDT.NumeroRiga = nRiga + diff;
                 }
             }
             else
