@@ -313,7 +313,19 @@ public class ExportDDTPage : ComponentBase
             // The codes and both dates are sent as path segments. The dates use the yyyy-MM-dd
             // format, so a range from the 1st to the 28th of a month in 2024 sends
             // ".../2024-02-01/2024-02-28". Both days are passed as chosen.
-            string strZIP = await Http.GetStringAsync("api/DDTVendita/ExportDDT/" + AgentiString + "/" + dtStart.ToString("yyyy-MM-dd") + "/" + dtEnd.ToString("yyyy-MM-dd"));
+            string strZIP;
+            try
+            {
+                strZIP = await Http.GetStringAsync("api/DDTVendita/ExportDDT/" + AgentiString + "/" + dtStart.ToString("yyyy-MM-dd") + "/" + dtEnd.ToString("yyyy-MM-dd"));
+            }
+            catch (Exception)
+            {
+                fSpinnerVisible = false;
+                MsgInfo = "Errore durante l'Export dei DDT";
+                InfoDialogVisibility = true;
+                await InvokeAsync(StateHasChanged);
+                return;
+            }
             // The spinner is hidden only after the response arrives. Setting the flag alone does
             // not hide it until the next render.
             fSpinnerVisible = false;
@@ -338,6 +350,7 @@ public class ExportDDTPage : ComponentBase
             // Showing the dialog relies on the Visible parameter bound at render time. Its content
             // is MsgInfo, set just above.
             InfoDialogVisibility = true;
+            await InvokeAsync(StateHasChanged);
         }
     }
 
