@@ -278,13 +278,21 @@ public class GeneraDDTPage : ComponentBase
             // Rerender before the loop so the spinner actually appears while the requests run;
             // setting the flag alone would not show it until the handler finishes.
             await InvokeAsync(StateHasChanged);
-            foreach (var item in SelectedRows)
+            bool fOk = true;
+            try
             {
-               // Called once per selected agent, one after another, never in parallel; each
-               // request completes before the next starts. The boolean the server returns is
-               // discarded, and an exception here skips the reset of the spinner below and the
-               // completion dialog.
-               await Http.GetFromJsonAsync<bool>($"api/DocumentiAgenti/GeneraDDTDaDocumenti/{item.Codice}/{dtStart.ToString("yyyy-MM-dd")}/{dtEnd.ToString("yyyy-MM-dd")}");
+                foreach (var item in SelectedRows)
+                {
+                   // Called once per selected agent, one after another, never in parallel; each
+                   // request completes before the next starts. A false result from the server
+                   // marks the generation as failed; an exception ends the loop.
+                   if (!await Http.GetFromJsonAsync<bool>($"api/DocumentiAgenti/GeneraDDTDaDocumenti/{item.Codice}/{dtStart.ToString("yyyy-MM-dd")}/{dtEnd.ToString("yyyy-MM-dd")}"))
+                       fOk = false;
+                }
+            }
+            catch (Exception)
+            {
+                fOk = false;
             }
             fSpinnerVisible = false;
 
@@ -294,9 +302,8 @@ public class GeneraDDTPage : ComponentBase
 
             await InvokeAsync(StateHasChanged);
 
-            // This message is set whenever the loop ends without throwing, regardless of the
-            // values the server returned.
-            MsgInfo = "Generazione DDT Terminata correttamente";
+            // The message reflects whether every request succeeded and returned true.
+            MsgInfo = fOk ? "Generazione DDT Terminata correttamente" : "Errore durante la Generazione DDT";
             InfoDialogVisibility = true;
             
         }
