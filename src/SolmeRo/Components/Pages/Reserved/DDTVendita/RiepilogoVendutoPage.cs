@@ -351,7 +351,14 @@ namespace SolmeRo.Components.Pages.Reserved.DDTVendita
         {
             SetHttpTokenAndDb();
             //Popolo la combo agente
-            var listaAgenti = await Http.GetFromJsonAsync<List<Agente>>("api/Agenti/GetAll/NO_CHECK");
+            List<Agente>? listaAgenti = null;
+            try
+            {
+                listaAgenti = await Http.GetFromJsonAsync<List<Agente>>("api/Agenti/GetAll/NO_CHECK");
+            }
+            catch (Exception)
+            {
+            }
             // A null response body becomes an empty list, so the "*ALL*" entry can still be added.
             Array_Agenti = listaAgenti ?? new List<Agente>();
             //Aggiungo la voce "*ALL*" per ricercare tutti gli Agenti
@@ -459,7 +466,17 @@ namespace SolmeRo.Components.Pages.Reserved.DDTVendita
             // The report is requested even when the article code is empty, which produces an empty
             // article segment in the path. The response body is read as a string and passed on
             // unchanged.
-            var strPDF = await Http.GetStringAsync("/api/DDTVendita/GetReportVenditeGiornaliereVELVIMEX/" + filter);
+            string strPDF;
+            try
+            {
+                strPDF = await Http.GetStringAsync("/api/DDTVendita/GetReportVenditeGiornaliereVELVIMEX/" + filter);
+            }
+            catch (Exception)
+            {
+                PrintWaitVisible = false;
+                await InvokeAsync(StateHasChanged);
+                return;
+            }
 
             // The spinner is hidden before saving, so the browser save step runs with the spinner
             // already gone.
