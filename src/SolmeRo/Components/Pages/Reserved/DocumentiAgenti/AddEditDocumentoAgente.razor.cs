@@ -1269,6 +1269,7 @@ namespace SolmeRo.Components.Pages.Reserved.DocumentiAgenti
             if (SelectedRows.Count > 0)
             {
                 RemoveDialogVisibility = true;
+                await InvokeAsync(StateHasChanged);
             }
 
          }
@@ -1301,6 +1302,7 @@ namespace SolmeRo.Components.Pages.Reserved.DocumentiAgenti
             // later confirmation.
             await GridRigheDocumentoAgente.ClearSelectionAsync();
             RemoveDialogVisibility = false;
+            await InvokeAsync(StateHasChanged);
         }
 
         /// <summary>
