@@ -182,7 +182,18 @@ namespace SolmeRo.Components.Pages.Reserved.DocumentiAgenti
             // The year and month go into the URL unpadded, so 2024 and 3 request
             // "api/SaldiAgenti/RicalcolaSaldi/2024/3". The month's "00" format only changes how it
             // is displayed. The relative path resolves against the HttpClient base address.
-            await Http.GetFromJsonAsync<bool>("api/SaldiAgenti/RicalcolaSaldi/" + $"{Anno}" + "/" + $"{Mese}" );
+            try
+            {
+                await Http.GetFromJsonAsync<bool>("api/SaldiAgenti/RicalcolaSaldi/" + $"{Anno}" + "/" + $"{Mese}" );
+            }
+            catch (Exception)
+            {
+                fSpinnerVisible = false;
+                MsgInfo = "Errore durante il Calcolo Saldi";
+                InfoDialogVisibility = true;
+                await InvokeAsync(StateHasChanged);
+                return;
+            }
             fSpinnerVisible = false;
             // This render hides the spinner on its own before the dialog is opened by the render
             // below.
