@@ -331,13 +331,15 @@ namespace SolmeRo.Components.Pages.Reserved.DocumentiAgenti
                 //Avvia lo spinner
                 fSpinnerVisible = true;
 
+                bool fErrori = false;
+
                 // Agents are processed one at a time, one POST each, all with the same date range.
                 // The requests run in selection order, and each waits for the previous one.
                 foreach (Agente drAg in SelectedRows)
                 {
                     // An exception for one agent is caught so the loop carries on with the
-                    // remaining agents. The completion message below is shown whatever each
-                    // request returned.
+                    // remaining agents. The completion message below reports whether any
+                    // request failed.
                     try
                     {
                         CreateDocumentiVuotiParameter oParm = new CreateDocumentiVuotiParameter();
@@ -348,20 +350,21 @@ namespace SolmeRo.Components.Pages.Reserved.DocumentiAgenti
                         oParm.dtStart = DataInizialeFilter;
                         oParm.dtEnd = DataFinaleFilter;
 
-                        // The response status is not read, so a non-success reply counts the same
-                        // as a success here.
-                        await Http.PostAsJsonAsync("api/DocumentiAgenti/CreateDocumentiVuoti", oParm);
+                        // A non-success reply is recorded as a failure for this agent.
+                        var response = await Http.PostAsJsonAsync("api/DocumentiAgenti/CreateDocumentiVuoti", oParm);
+                        if (!response.IsSuccessStatusCode)
+                            fErrori = true;
                     }
                     catch (Exception)
                     {
-
+                        fErrori = true;
                     }
                 }
 
                 //Ferma lo spinner
                 this.fSpinnerVisible = false;
 
-                MsgInfo = "Generazione Documenti terminata con successo";
+                MsgInfo = fErrori ? "Generazione Documenti terminata con errori per uno o piu' Agenti" : "Generazione Documenti terminata con successo";
                 InfoDialogVisibility = true;
 
                 // An explicit re-render is needed because this handler has already yielded at its
@@ -373,6 +376,8 @@ namespace SolmeRo.Components.Pages.Reserved.DocumentiAgenti
                 // With nothing selected, no request is sent. Only the dialog message changes.
                 MsgInfo = "Seleziona uno o piu' Agenti prima di avviare la funzione";
                 InfoDialogVisibility = true;
+
+                await InvokeAsync(StateHasChanged);
             }
         }
 
