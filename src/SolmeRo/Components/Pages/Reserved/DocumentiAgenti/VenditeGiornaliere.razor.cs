@@ -423,7 +423,8 @@ namespace SolmeRo.Components.Pages.Reserved.DocumentiAgenti
             }
             catch (Exception e)
             {
-                e.Message.ToString();
+                MsgError = e.Message;
+                ErrorDialogVisibility = true;
                 // After a failed request the grid is reset to empty, not null, so the filter page
                 // stays visible.
                 Array_VenditeGiornaliere = new ();
@@ -464,7 +465,19 @@ namespace SolmeRo.Components.Pages.Reserved.DocumentiAgenti
             // This is built the same way as in ApplyFilter, so the PDF reflects the same query as
             // the grid. Both copies must change together.
             string filter = CodiceArticoloFilter + "|" + DataInizialeFilter.ToString("yyyy-MM-dd") + "|" + DataFinaleFilter.ToString("yyyy-MM-dd") + "|" + strTotali;
-            var rPDF = await Http.GetStringAsync("/api/DocumentiAgenti/GetReportRiepilogoVenduto/" + filter);
+            string rPDF;
+            try
+            {
+                rPDF = await Http.GetStringAsync("/api/DocumentiAgenti/GetReportRiepilogoVenduto/" + filter);
+            }
+            catch (Exception e)
+            {
+                MsgError = e.Message;
+                ErrorDialogVisibility = true;
+                PrintWaitVisible = false;
+                await InvokeAsync(StateHasChanged);
+                return;
+            }
 
             // The print spinner is hidden before the file is saved, so it is already gone whether
             // saveAsFile succeeds or throws.
