@@ -380,22 +380,28 @@ namespace SolmeRo.Components.Pages.Reserved
                 // This writes "S" or "N". When loading, anything other than "N" is read as true.
                 ExistingRK.Testo3 = SelectedRK.HideClientiChiusi ? "S" : "N";
 
-                HttpResponseMessage? result;
+                HttpResponseMessage? result = null;
                 // After a successful POST the page navigates away. fAddRecord is never reset, so
                 // on a failed POST a retry from this page POSTs again.
-                if (!fAddRecord)
+                try
                 {
-                    // For an update, Tabella and Codice also form the resource path, and they must
-                    // match the keys that OnInitializedAsync reads.
-                    result = await Http.PutAsJsonAsync("api/DatiGenerici/" + ExistingRK.Tabella + "/" + ExistingRK.Codice, ExistingRK);
+                    if (!fAddRecord)
+                    {
+                        // For an update, Tabella and Codice also form the resource path, and they must
+                        // match the keys that OnInitializedAsync reads.
+                        result = await Http.PutAsJsonAsync("api/DatiGenerici/" + ExistingRK.Tabella + "/" + ExistingRK.Codice, ExistingRK);
+                    }
+                    else
+                    {
+                        result = await Http.PostAsJsonAsync("api/DatiGenerici", ExistingRK);
+                    }
                 }
-                else
+                catch (Exception ex) when (ex is HttpRequestException || ex is TaskCanceledException)
                 {
-                    result = await Http.PostAsJsonAsync("api/DatiGenerici", ExistingRK);
+                    MsgError = "Errore aggiornamento Fascia Oraria:  " + ExistingRK.Codice;
                 }
-                // Only a non-success HTTP status is turned into a message. Network errors and
-                // exceptions from the call are not caught here.
-                if (!result.IsSuccessStatusCode)
+                // A non-success HTTP status, a network error or a timeout is turned into a message.
+                if (result != null && !result.IsSuccessStatusCode)
                 {
                     MsgError = "Errore aggiornamento Fascia Oraria:  " + ExistingRK.Codice; ;
                 }
@@ -404,9 +410,10 @@ namespace SolmeRo.Components.Pages.Reserved
                 // earlier attempt cannot block navigation.
                 if (MsgError != "")
                 {
-                    // The handler runs outside the EventCallback's awaited path, so this flag may
-                    // not appear until the next render.
+                    // The handler runs outside the EventCallback's awaited path, so a render is
+                    // requested here to show the dialog.
                     ErrorDialogVisibility = true;
+                    await InvokeAsync(StateHasChanged);
                 }
                 else
                 {
