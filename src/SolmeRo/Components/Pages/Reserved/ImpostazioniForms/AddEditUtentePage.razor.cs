@@ -29,6 +29,7 @@ namespace SolmeRo.Components.Pages.Reserved.ImpostazioniForms
         [Inject] private NavigationManager? NavManager { get; set; }
 
         private string MsgError = "";
+        private string LoadedUserName = "";
         public string UserRole { get; set; } = string.Empty;
         public string CodiceUtente { get; set; } = string.Empty;
         public string UserName { get; set; } = string.Empty;
@@ -342,6 +343,7 @@ namespace SolmeRo.Components.Pages.Reserved.ImpostazioniForms
                     if (read_data_check.UserName == array_param[1])
                     {
                         fAddRecord = false;
+                        LoadedUserName = read_data_check.UserName;
                         SelectedRK = new User();
                         // The loaded values are copied into a fresh instance, and the form is
                         // bound to that copy.
@@ -356,6 +358,8 @@ namespace SolmeRo.Components.Pages.Reserved.ImpostazioniForms
                 catch (Exception exc)
                 {
                     var ex = exc.Message;
+                    MsgError = $"Errore lettura Utente: {ex}";
+                    ErrorDialogVisibility = true;
                 }
             }
             else
@@ -439,9 +443,9 @@ namespace SolmeRo.Components.Pages.Reserved.ImpostazioniForms
                 //++++++++     PUT 
                 try
                 {
-                    // The PUT target is taken from SelectedRK.UserName, which is the field bound
-                    // to the form.
-                    HttpResponseMessage httpResponse = await Http.PutAsJsonAsync($"api/Account/{SelectedRK.UserName}", SelectedRK);
+                    // The PUT target is the UserName loaded during initialisation, not the
+                    // editable field bound to the form.
+                    HttpResponseMessage httpResponse = await Http.PutAsJsonAsync($"api/Account/{LoadedUserName}", SelectedRK);
                     if (!httpResponse.IsSuccessStatusCode)
                     {
                         MsgError = $"Errore aggiornamento Utente: {SelectedRK.Denominazione}";
