@@ -292,7 +292,8 @@ public class UtentiPage : ComponentBase
         }
         catch (Exception ex)
         {
-            var msg = ex.Message;
+            MsgError = ex.Message;
+            ErrorDialogVisibility = true;
             Array_Utenti = new List<User>();
         }
 
@@ -335,6 +336,7 @@ public class UtentiPage : ComponentBase
         if (SelectedRows.Count > 0)
         {
             RemoveDialogVisibility = true;
+            await InvokeAsync(StateHasChanged);
         }
     }
 
@@ -347,6 +349,7 @@ public class UtentiPage : ComponentBase
     {
         await Grid.ClearSelectionAsync();
         RemoveDialogVisibility = false;
+        await InvokeAsync(StateHasChanged);
     }
 
     private async void RemoveDlgSiButtonClick(Microsoft.AspNetCore.Components.Web.MouseEventArgs args)
@@ -396,7 +399,15 @@ public class UtentiPage : ComponentBase
             }
             else
             {
-                Array_Utenti = await Http.GetFromJsonAsync<List<User>>("api/Account");
+                try
+                {
+                    Array_Utenti = await Http.GetFromJsonAsync<List<User>>("api/Account");
+                }
+                catch (Exception ex)
+                {
+                    MsgError = ex.Message;
+                    ErrorDialogVisibility = true;
+                }
                 if (Array_Utenti == null)
                     Array_Utenti = new List<User>();
             }
