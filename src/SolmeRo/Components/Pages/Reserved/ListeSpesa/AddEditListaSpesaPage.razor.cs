@@ -803,9 +803,10 @@ namespace SolmeRo.Components.Pages.Reserved.ListeSpesa
         public void RigaListaSpesaDoubleClickHandler(RecordDoubleClickEventArgs<DettaglioListaSpesa> args)
         {
             nAddEditRigaListaSpesa = 2;
-            // The edit dialog works on the grid's RowData for the double-clicked row. The list row
+            // The edit dialog works on a copy of the grid's RowData for the double-clicked row. The list row
             // itself is updated only when OK is pressed.
-            CurrentRigaListaSpesa = args.RowData;
+            CurrentRigaListaSpesa = new DettaglioListaSpesa();
+            Helpers.MapHelper.CopyPropertiesTo(args.RowData, CurrentRigaListaSpesa);
             HeaderDialogRigaListaSpesa = "Modifica riga Lista Spesa";
             AddEditRigaListaSpesaVisible = true;
         }
