@@ -78,7 +78,15 @@ namespace SolmeRo.Components.Pages.Reserved.MovimentiMagazzino
             {
                 // The record id is taken from the third part with apostrophes already stripped, so
                 // it can be compared with data.ID as text.
-                MovimentoMagazzino? data = await Http.GetFromJsonAsync<MovimentoMagazzino>("api/movimentimagazzino/" + array_param[2]) ?? new();
+                MovimentoMagazzino? data = new();
+                try
+                {
+                    data = await Http.GetFromJsonAsync<MovimentoMagazzino>("api/movimentimagazzino/" + array_param[2]) ?? new();
+                }
+                catch (HttpRequestException)
+                {
+                    // An error status leaves the empty record, so the page falls back to add mode.
+                }
 
                 // A missing record yields a new MovimentoMagazzino whose ID will not match the
                 // requested id, so the page falls back to add mode instead of editing an empty
