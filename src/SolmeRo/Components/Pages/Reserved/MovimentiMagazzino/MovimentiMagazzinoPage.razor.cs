@@ -46,7 +46,7 @@ namespace SolmeRo.Components.Pages.Reserved.MovimentiMagazzino
 
             // Array_Movimenti stays null only until the first ApplyFilter finishes, because
             // ApplyFilter always assigns a non-null list. If fetching the agents throws,
-            // ApplyFilter is never reached and this full-page spinner keeps showing.
+            // OnInitializedAsync assigns an empty list so this full-page spinner goes away.
             if (Array_Movimenti == null)
             {
                 builder.OpenElement(3, "div");
@@ -385,7 +385,9 @@ namespace SolmeRo.Components.Pages.Reserved.MovimentiMagazzino
             }
             catch (Exception ex)
             {
-                var MsgError = ex.Message;
+                this.MsgError = ex.Message;
+                this.ErrorDialogVisibility = true;
+                Array_Movimenti ??= new List<MovimentoMagazzino>();
             }
         }
 
@@ -438,7 +440,8 @@ namespace SolmeRo.Components.Pages.Reserved.MovimentiMagazzino
             }
             catch (Exception ex)
             {
-                var MsgError = ex.Message;
+                this.MsgError = ex.Message;
+                this.ErrorDialogVisibility = true;
                 // On any failure the grid is left empty, so the page never falls back to the
                 // loading spinner after the first load.
                 Array_Movimenti = new List<MovimentoMagazzino>();
@@ -492,7 +495,19 @@ namespace SolmeRo.Components.Pages.Reserved.MovimentiMagazzino
             // Uses the current filter fields, which can differ from what the grid shows if they
             // were changed without pressing Applica Filtro. The report is read as a string and
             // passed to JavaScript unchanged.
-            var strPDF = await Http.GetStringAsync("/api/MovimentiMagazzino/GetListReport/" + CodiceAgenteFilter + "/" + DataInizialeFilter.ToString("yyyy-MM-dd") + "/" + DataFinaleFilter.ToString("yyyy-MM-dd") + "/PDF");
+            string strPDF;
+            try
+            {
+                strPDF = await Http.GetStringAsync("/api/MovimentiMagazzino/GetListReport/" + CodiceAgenteFilter + "/" + DataInizialeFilter.ToString("yyyy-MM-dd") + "/" + DataFinaleFilter.ToString("yyyy-MM-dd") + "/PDF");
+            }
+            catch (Exception ex)
+            {
+                this.PrintWaitVisible = false;
+                this.MsgError = ex.Message;
+                this.ErrorDialogVisibility = true;
+                await InvokeAsync(StateHasChanged);
+                return;
+            }
 
             // The print spinner is hidden before the file is handed to the browser, so it covers
             // only the download request.
