@@ -269,9 +269,9 @@ namespace SolmeRo.Components.Pages.Reserved.OrdiniFresco
                 if (nAddEditRigaOrdineFresco == 2)  //Edit
                 {
                     AddEditRigaOrdineFrescoVisible = false;
-                    // Rows are matched by product code, and the first row with that code is the
-                    // one updated.
-                    DettaglioOrdineFresco? RigaDaAggiornare = SelectedRK.Righe.Where(r => r.CodiceProdottoFresco == CurrentRigaOrdineFresco.CodiceProdottoFresco).FirstOrDefault();
+                    // The row is matched by reference, since the dialog edits the instance held
+                    // in Righe.
+                    DettaglioOrdineFresco? RigaDaAggiornare = SelectedRK.Righe.Where(r => ReferenceEquals(r, CurrentRigaOrdineFresco)).FirstOrDefault();
                     if (RigaDaAggiornare != null)
                     {
                         RigaDaAggiornare.CodiceProdottoFresco = CurrentRigaOrdineFresco.CodiceProdottoFresco;
@@ -409,6 +409,7 @@ namespace SolmeRo.Components.Pages.Reserved.OrdiniFresco
             {
                 //Conferma la cancellazione delle righe
                 RemoveDialogVisibility = true;
+                await InvokeAsync(StateHasChanged);
             }
         }
         //----------Button Si Remove Righe selected---
@@ -439,6 +440,7 @@ namespace SolmeRo.Components.Pages.Reserved.OrdiniFresco
             // selection.
             await GridRigheOrdineFresco.ClearSelectionAsync();    //clear selection
             RemoveDialogVisibility = false;         //close dialog
+            await InvokeAsync(StateHasChanged);
         }
         //----------Button Si GoBack
         private async void GoBackDlgSiButtonClick()
