@@ -436,6 +436,7 @@ namespace SolmeRo.Components.Pages.Reserved.OrdiniFresco
             if (SelectedRows.Count > 0)
             {
                 CambioDateWaitVisible = true;
+                bool fErroreCambio = false;
                 await InvokeAsync(StateHasChanged);
 
                 try
@@ -448,8 +449,11 @@ namespace SolmeRo.Components.Pages.Reserved.OrdiniFresco
                         await Http.GetStringAsync("/api/OrdiniFresco/CambioDataOrdini/" + OF.CodiceFornitore + "/" + OF.DataOrdine.ToString("yyyy-MM-dd")+ "/"  + NewDataOrdini.ToString("yyyy-MM-dd"));
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    fErroreCambio = true;
+                    MsgError = ex.Message;
+                    ErrorDialogVisibility = true;
                     
                 }
 
@@ -460,7 +464,10 @@ namespace SolmeRo.Components.Pages.Reserved.OrdiniFresco
                 await InvokeAsync(StateHasChanged);
 
                 //Aggiorno Filtro con la New Data
-                DataOrdiniFilter = NewDataOrdini;
+                if (!fErroreCambio)
+                {
+                    DataOrdiniFilter = NewDataOrdini;
+                }
                 await ApplyFilter(false);
 
             }
@@ -478,7 +485,19 @@ namespace SolmeRo.Components.Pages.Reserved.OrdiniFresco
                 await InvokeAsync(StateHasChanged);
 
               
-                var strPDF = await Http.GetStringAsync("/api/OrdiniFresco/GetReportFornitore/" + SelectedRows[0].CodiceFornitore + "/" + SelectedRows[0].DataOrdine.ToString("yyyy-MM-dd"));
+                string strPDF;
+                try
+                {
+                    strPDF = await Http.GetStringAsync("/api/OrdiniFresco/GetReportFornitore/" + SelectedRows[0].CodiceFornitore + "/" + SelectedRows[0].DataOrdine.ToString("yyyy-MM-dd"));
+                }
+                catch (Exception ex)
+                {
+                    PrintWaitVisible = false;
+                    MsgError = ex.Message;
+                    ErrorDialogVisibility = true;
+                    await InvokeAsync(StateHasChanged);
+                    return;
+                }
 
                 // The print spinner is hidden before the file is handed to JavaScript, so saving
                 // the file happens with the spinner already closed.
@@ -512,7 +531,19 @@ namespace SolmeRo.Components.Pages.Reserved.OrdiniFresco
                 await InvokeAsync(StateHasChanged);
 
 
-                var strPDF = await Http.GetStringAsync("/api/OrdiniFresco/GetPivotFornitore/" + SelectedRows[0].CodiceFornitore + "/" + SelectedRows[0].DataOrdine.ToString("yyyy-MM-dd"));
+                string strPDF;
+                try
+                {
+                    strPDF = await Http.GetStringAsync("/api/OrdiniFresco/GetPivotFornitore/" + SelectedRows[0].CodiceFornitore + "/" + SelectedRows[0].DataOrdine.ToString("yyyy-MM-dd"));
+                }
+                catch (Exception ex)
+                {
+                    PrintWaitVisible = false;
+                    MsgError = ex.Message;
+                    ErrorDialogVisibility = true;
+                    await InvokeAsync(StateHasChanged);
+                    return;
+                }
 
                 PrintWaitVisible = false;
                 await InvokeAsync(StateHasChanged);
