@@ -229,8 +229,8 @@ public class GeneraDocDaFrescoPage : ComponentBase
     }   // SetHttpTokenAndDb
 
     /// <summary>
-    /// Being async void, the caller cannot observe exceptions; a failed request leaves the spinner
-    /// visible and no dialog shown. The returned flag is not read, so the message is the same
+    /// Being async void, the caller cannot observe exceptions; a failed request is caught here, hides
+    /// the spinner and shows its message in the dialog. The returned flag is not read, so the message is the same
     /// whatever the server answers.
     /// </summary>
     private async void onApplyGenerazione(Microsoft.AspNetCore.Components.Web.MouseEventArgs args)
@@ -248,13 +248,21 @@ public class GeneraDocDaFrescoPage : ComponentBase
         }
         
         // /GeneraDocDaFresco/{CodiceAgenteFresco}/{DataOrdiniDaFresco}/{DataDocGenerato}
-        var fsuccess = await Http.GetFromJsonAsync<bool>(
-            $"api/DocumentiAgenti/GeneraDocDaFresco/{p}/{dtOrdini.ToString("yyyy-MM-dd")}/{dtDocGenerato.ToString("yyyy-MM-dd")}", 
-            CancellationToken.None); 
+        try
+        {
+            var fsuccess = await Http.GetFromJsonAsync<bool>(
+                $"api/DocumentiAgenti/GeneraDocDaFresco/{p}/{dtOrdini.ToString("yyyy-MM-dd")}/{dtDocGenerato.ToString("yyyy-MM-dd")}", 
+                CancellationToken.None); 
+
+            MsgInfo = "Generazione Documenti Terminata";
+        }
+        catch (Exception ex)
+        {
+            MsgInfo = "Errore durante la Generazione Documenti: " + ex.Message;
+        }
 
         fSpinnerVisible = false;
 
-        MsgInfo = "Generazione Documenti Terminata";
         InfoDialogVisibility = true;
 
         // StateHasChanged is needed here because the final state changes happen after the awaited
