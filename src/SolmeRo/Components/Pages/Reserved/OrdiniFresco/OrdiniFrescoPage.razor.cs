@@ -258,7 +258,12 @@ namespace SolmeRo.Components.Pages.Reserved.OrdiniFresco
             {
                 PrintWaitVisible = true;
                 await InvokeAsync(StateHasChanged);
-                string strPDF = await Http.GetStringAsync("/api/OrdiniFresco/GetReportFornitore/" + SelectedRows[0].CodiceFornitore + "/" + SelectedRows[0].DataOrdine.ToString("yyyy-MM-dd"));
+                string strPDF = string.Empty;
+                try
+                {
+                    strPDF = await Http.GetStringAsync("/api/OrdiniFresco/GetReportFornitore/" + SelectedRows[0].CodiceFornitore + "/" + SelectedRows[0].DataOrdine.ToString("yyyy-MM-dd"));
+                }
+                catch (Exception e) { }
 
                 PrintWaitVisible = false;
                 await InvokeAsync(StateHasChanged);
@@ -280,7 +285,12 @@ namespace SolmeRo.Components.Pages.Reserved.OrdiniFresco
             {
                 PrintWaitVisible = true;
                 await InvokeAsync(StateHasChanged);
-                string strPDF = await Http.GetStringAsync("/api/OrdiniFresco/GetPivotFornitore/" + SelectedRows[0].CodiceFornitore + "/" + SelectedRows[0].DataOrdine.ToString("yyyy-MM-dd"));
+                string strPDF = string.Empty;
+                try
+                {
+                    strPDF = await Http.GetStringAsync("/api/OrdiniFresco/GetPivotFornitore/" + SelectedRows[0].CodiceFornitore + "/" + SelectedRows[0].DataOrdine.ToString("yyyy-MM-dd"));
+                }
+                catch (Exception e) { }
 
                 PrintWaitVisible = false;
                 await InvokeAsync(StateHasChanged);
