@@ -42,6 +42,8 @@ namespace SolmeRo.Components.Pages.Reserved.TabelleForms.Banche
 
         private string MsgError = "";
 
+        private string CodiceCaricato = "";
+
         public int ActiveTab = 0;
 
         public bool fAddRecord = true;
@@ -320,6 +322,7 @@ namespace SolmeRo.Components.Pages.Reserved.TabelleForms.Banche
                         if (retbanca.Codice == array_param[1])
                         {
                             fAddRecord = false;
+                            CodiceCaricato = retbanca.Codice;
                             SelectedRK = new Models.Banca();
                             // The form edits a separate instance filled from the service result,
                             // not the deserialized object itself.
@@ -335,8 +338,10 @@ namespace SolmeRo.Components.Pages.Reserved.TabelleForms.Banche
                 catch (Exception ex)
                 {
                     // A failed load or a missing second segment ends here with SelectedRK still
-                    // null, so the spinner branch keeps rendering.
+                    // null, so the spinner branch keeps rendering and the error dialog opens.
                     var xx = ex.Message;
+                    MsgError = "Errore lettura Banca: " + xx;
+                    ErrorDialogVisibility = true;
                 }
             }
             else
@@ -411,9 +416,9 @@ namespace SolmeRo.Components.Pages.Reserved.TabelleForms.Banche
             {
                 try
                 {
-                    // The URL is built from the current Codice, which the form lets the user edit.
-                    // A changed code is sent as the target of the PUT.
-                    var ret = await Http.PutAsJsonAsync("api/Banche/" + SelectedRK.Codice, (Models.Banca)SelectedRK);
+                    // The URL is built from the Codice loaded with the record, so the PUT targets
+                    // the loaded bank even if the form's Codice was edited.
+                    var ret = await Http.PutAsJsonAsync("api/Banche/" + CodiceCaricato, (Models.Banca)SelectedRK);
                     if (!ret.IsSuccessStatusCode)
                     {
                         MsgError = "Errore aggiornamento Banca: " + SelectedRK.Descrizione;
