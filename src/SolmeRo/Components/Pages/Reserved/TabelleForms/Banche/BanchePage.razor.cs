@@ -367,6 +367,7 @@ namespace SolmeRo.Components.Pages.Reserved.TabelleForms.Banche
 
             if (SelectedRows.Count() > 0)
                 RemoveDialogVisibility = true;
+            await InvokeAsync(StateHasChanged);
 
         }
 
@@ -385,6 +386,7 @@ namespace SolmeRo.Components.Pages.Reserved.TabelleForms.Banche
             //della Banca
             await Grid!.ClearSelectionAsync();
             RemoveDialogVisibility = false;
+            await InvokeAsync(StateHasChanged);
         }
 
         private async void RemoveDlgSiButtonClick(MouseEventArgs args)
@@ -437,8 +439,15 @@ namespace SolmeRo.Components.Pages.Reserved.TabelleForms.Banche
                 else
                 {
                     //Leggo le banche dal server di nuovo per aggiornamento Griglia
-                    var banche = await Http.GetFromJsonAsync<List<Banca>>("api/Banche");
-                    Array_Banche = banche ?? new List<Banca>();
+                    try
+                    {
+                        var banche = await Http.GetFromJsonAsync<List<Banca>>("api/Banche");
+                        Array_Banche = banche ?? new List<Banca>();
+                    }
+                    catch (Exception)
+                    {
+                        // If the reload fails, the grid keeps its current rows.
+                    }
                 }
             }
 
