@@ -263,10 +263,18 @@ namespace SolmeRo.Components.Pages.Reserved.TabelleForms.CategorieClienti
             {
                 // passato un record da modificare
                 array_param[1] = array_param[1].Replace("'", "");
-                // A null body becomes an empty model, so its Codice will not match the requested
-                // code and the page falls through to add mode.
-                var recordattuale_rkds = (await Http.GetFromJsonAsync<Models.CategoriaClienti>("api/CategorieClienti/" + array_param[1]))
-                    ?? new Models.CategoriaClienti();
+                // A null body or an error status becomes an empty model, so its Codice will not
+                // match the requested code and the page falls through to add mode.
+                Models.CategoriaClienti recordattuale_rkds;
+                try
+                {
+                    recordattuale_rkds = (await Http.GetFromJsonAsync<Models.CategoriaClienti>("api/CategorieClienti/" + array_param[1]))
+                        ?? new Models.CategoriaClienti();
+                }
+                catch (HttpRequestException)
+                {
+                    recordattuale_rkds = new Models.CategoriaClienti();
+                }
 
                 // Edit mode is entered only when the server returns the very code that was
                 // requested. Any other result opens a blank form in add mode.
