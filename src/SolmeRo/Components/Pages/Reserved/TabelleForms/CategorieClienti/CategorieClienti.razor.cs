@@ -307,6 +307,7 @@ namespace SolmeRo.Components.Pages.Reserved.TabelleForms.CategorieClienti
             if (SelectedRows.Count > 0)
             {
                 RemoveDialogVisibility = true;
+                await InvokeAsync(StateHasChanged);
 
             }
         }
@@ -322,6 +323,7 @@ namespace SolmeRo.Components.Pages.Reserved.TabelleForms.CategorieClienti
             // selection.
             await Grid.ClearSelectionAsync();
             RemoveDialogVisibility = false;
+            await InvokeAsync(StateHasChanged);
         }
 
         private async void RemoveDlgSiButtonClick(Microsoft.AspNetCore.Components.Web.MouseEventArgs args)
@@ -377,9 +379,16 @@ namespace SolmeRo.Components.Pages.Reserved.TabelleForms.CategorieClienti
                     }
                     else
                     {
-                        // This reload has no try/catch, unlike the one in OnInitializedAsync, so a
-                        // failure here ends the handler before the re-render below.
-                        Array_CategorieClienti = await Http.GetFromJsonAsync<List<Models.CategoriaClienti>>("api/CategorieClienti") ?? new List<Models.CategoriaClienti>();
+                        // If this reload fails, the grid keeps its old data and the re-render
+                        // below still runs.
+                        try
+                        {
+                            Array_CategorieClienti = await Http.GetFromJsonAsync<List<Models.CategoriaClienti>>("api/CategorieClienti") ?? new List<Models.CategoriaClienti>();
+                        }
+                        catch (Exception ex)
+                        {
+                            var error = ex.Message;
+                        }
                     }
                 }
             }
