@@ -718,7 +718,15 @@ else
             // Variazione
             array_param[1] = array_param[1].Replace("'", "");
             // Recupera il record da passare al stato di variazione
-            var RkCms = await Http.GetFromJsonAsync<CausaleMagazzino>("api/CausaliMagazzino/" + array_param[1]);
+            CausaleMagazzino RkCms = null;
+            try
+            {
+                RkCms = await Http.GetFromJsonAsync<CausaleMagazzino>("api/CausaliMagazzino/" + array_param[1]);
+            }
+            catch (System.Net.Http.HttpRequestException)
+            {
+                RkCms = null;
+            }
             if (RkCms == null)
             {
                 RkCms = new CausaleMagazzino();
