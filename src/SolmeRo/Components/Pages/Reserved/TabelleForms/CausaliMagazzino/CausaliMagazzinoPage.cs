@@ -425,7 +425,7 @@ else
 
     /// <summary>
     /// Because this is async void, the dialog flag is set after the click callback has already
-    /// completed. The page shows the dialog only on a later render.
+    /// completed. An explicit render then shows the dialog.
     /// </summary>
     private async void onRemoveClick(MouseEventArgs args) {
         // The selected records are read at the moment the button is pressed and kept in
@@ -436,6 +436,7 @@ else
         // at least one row.
         if (SelectedRows.Count > 0) {
             RemoveDialogVisibility = true;
+            await InvokeAsync(() => StateHasChanged());
         }
     }
 
@@ -451,6 +452,7 @@ else
     {
         await Grid.ClearSelectionAsync();
         RemoveDialogVisibility = false;
+        await InvokeAsync(() => StateHasChanged());
     }
 
     private async void RemoveDlgSiButtonClick(MouseEventArgs args) {
@@ -500,8 +502,15 @@ else
             else
             {
                 // aggiorno l'elenco per vedere le modifiche
-                var causaliMagazzino = await Http.GetFromJsonAsync<List<CausaleMagazzino>>("api/CausaliMagazzino");
-                Array_CausaliMagazzino = causaliMagazzino ?? new List<CausaleMagazzino>();
+                try
+                {
+                    var causaliMagazzino = await Http.GetFromJsonAsync<List<CausaleMagazzino>>("api/CausaliMagazzino");
+                    Array_CausaliMagazzino = causaliMagazzino ?? new List<CausaleMagazzino>();
+                }
+                catch (Exception ex)
+                {
+                    var msg = ex.Message;
+                }
             }
         }
         // The handler is async void, so the framework does not wait for it or re-render when it
