@@ -397,6 +397,8 @@ public class AddEditCondizionePagamentoPage : ComponentBase
             catch (Exception Err)
             {
                 var Msg = Err.Message;
+                MsgError = "Errore lettura Condizione di Pagamento: " + Msg;
+                ErrorDialogVisibility = true;
             }
         }
         else
@@ -471,6 +473,7 @@ public class AddEditCondizionePagamentoPage : ComponentBase
         if (MsgError != "")
         {
             ErrorDialogVisibility = true;
+            await InvokeAsync(StateHasChanged);
         }
         else
         {
