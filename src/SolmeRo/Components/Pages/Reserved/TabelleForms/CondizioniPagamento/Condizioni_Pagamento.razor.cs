@@ -324,6 +324,7 @@ using Models;
             if (SelectedRows.Count > 0)
             { 
                 this.RemoveDialogVisibility = true;
+                await InvokeAsync(StateHasChanged);
             }
         }
 
@@ -338,6 +339,7 @@ using Models;
             // Cancelling clears the whole selection, including rows checked on other pages.
             await this.Grid.ClearSelectionAsync();
             this.RemoveDialogVisibility = false;
+            await InvokeAsync(StateHasChanged);
         }
 
         private async void RemoveDlgSiButtonClick(MouseEventArgs args)
@@ -389,7 +391,14 @@ using Models;
                 }
                 else
                 {
-                    Array_CondizioniPagamento = await Http.GetFromJsonAsync<List<CondizionePagamento>>("api/CondizioniPagamento") ?? new List<CondizionePagamento>();
+                    try
+                    {
+                        Array_CondizioniPagamento = await Http.GetFromJsonAsync<List<CondizionePagamento>>("api/CondizioniPagamento") ?? new List<CondizionePagamento>();
+                    }
+                    catch (Exception)
+                    {
+                        // A failed reload keeps the current rows until the page loads again.
+                    }
                 }
 
             }
