@@ -46,6 +46,8 @@ namespace SolmeRo.Components.Pages.Reserved.TabelleForms.GruppiAgenti
         /// </remarks>
         public Models.DatoGenerico SelectedRK { get; set; }
 
+        private string CodiceOriginale = String.Empty;
+
         /// <summary>
         /// The page starts in add mode and switches to edit only after a matching record is loaded.
         /// </summary>
@@ -287,6 +289,7 @@ namespace SolmeRo.Components.Pages.Reserved.TabelleForms.GruppiAgenti
                 if (tempDatoGenerico.Tabella == array_param[1] && tempDatoGenerico.Codice == array_param[2])
                 {
                     fAddRecord = false;
+                    CodiceOriginale = tempDatoGenerico.Codice;
                     SelectedRK = new Models.DatoGenerico();
                     // The fetched values are copied into a new instance bound to the form, so
                     // edits go to SelectedRK and not to the object returned by the service.
@@ -366,9 +369,9 @@ namespace SolmeRo.Components.Pages.Reserved.TabelleForms.GruppiAgenti
             {
                 try
                 {
-                    // The path uses the current Codice from the form, so if the code field is
-                    // edited, the request targets the record with the new code.
-                    var response = await Http.PutAsJsonAsync($"api/DatiGenerici/"+SelectedRK.Tabella+"/"+SelectedRK.Codice, SelectedRK);
+                    // The path uses the Codice loaded with the record, so the request targets that
+                    // record even if the code field is edited.
+                    var response = await Http.PutAsJsonAsync($"api/DatiGenerici/"+SelectedRK.Tabella+"/"+CodiceOriginale, SelectedRK);
                     
                     if (!response.IsSuccessStatusCode)
                     {
