@@ -100,6 +100,7 @@ namespace SolmeRo.Components.Pages.Reserved.TabelleForms.GruppiAgenti
             {
                 RemoveDialogVisibility = true;
             }
+            await InvokeAsync(StateHasChanged);
         }
 
         private void ErrorDlgOKButtonClick()
@@ -111,6 +112,7 @@ namespace SolmeRo.Components.Pages.Reserved.TabelleForms.GruppiAgenti
         {
             await Grid.ClearSelectionAsync();
             RemoveDialogVisibility = false;
+            await InvokeAsync(StateHasChanged);
         }
 
         private async void RemoveDlgSiButtonClick(MouseEventArgs args)
@@ -162,8 +164,15 @@ namespace SolmeRo.Components.Pages.Reserved.TabelleForms.GruppiAgenti
                     }
                     else
                     {
-                        var listing = await Http.GetFromJsonAsync<List<DatoGenerico>>("api/DatiGenerici/GruppiAgenti");
-                        Array_Gruppi = listing ?? new List<DatoGenerico>();
+                        try
+                        {
+                            var listing = await Http.GetFromJsonAsync<List<DatoGenerico>>("api/DatiGenerici/GruppiAgenti");
+                            Array_Gruppi = listing ?? new List<DatoGenerico>();
+                        }
+                        catch (Exception ex)
+                        {
+                            var errMsg = ex.Message;
+                        }
                     }
                 }
 
