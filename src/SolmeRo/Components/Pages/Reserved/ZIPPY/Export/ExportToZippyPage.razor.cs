@@ -351,9 +351,18 @@ namespace SolmeRo.Components.Pages.Reserved.ZIPPY.Export
             TipiExport.Add(Rec6);
             TipiExport.Add(Rec7);
 
-            // A null body falls back to an empty list, so the page leaves its loading state and
-            // shows an empty agents grid.
-            var response = await Http.GetFromJsonAsync<List<Models.Agente>>("api/Agenti/GetAll/NO_CHECK");
+            // A null body or a failed request falls back to an empty list, so the page leaves its
+            // loading state and shows an empty agents grid.
+            List<Models.Agente> response = null;
+            try
+            {
+                response = await Http.GetFromJsonAsync<List<Models.Agente>>("api/Agenti/GetAll/NO_CHECK");
+            }
+            catch (Exception)
+            {
+                MsgInfo = "Errore nella lettura degli Agenti";
+                InfoDialogVisibility = true;
+            }
             Array_Agenti = response ?? new();
             await InvokeAsync(StateHasChanged);
         }
@@ -386,6 +395,7 @@ namespace SolmeRo.Components.Pages.Reserved.ZIPPY.Export
             if (SelectedRows.Count > 0 && SelectedTipiExport.Count > 0)
             {
                 fSpinnerVisible = true;
+                bool fErrori = false;
 
                 // Renders the spinner before the first POST so it is visible during the whole loop
                 // rather than only after it.
@@ -413,13 +423,17 @@ namespace SolmeRo.Components.Pages.Reserved.ZIPPY.Export
 
                         try
                         {
-                            // The response is not inspected. Only an exception thrown by the call
-                            // is caught, and the loop then continues with the next pair.
-                            await Http.PostAsJsonAsync<Models.ZippyRequest>("api/Zippy/SendDati", z);
+                            // A non-success status or an exception thrown by the call is recorded,
+                            // and the loop then continues with the next pair.
+                            var resp = await Http.PostAsJsonAsync<Models.ZippyRequest>("api/Zippy/SendDati", z);
+                            if (!resp.IsSuccessStatusCode)
+                            {
+                                fErrori = true;
+                            }
                         }
                         catch (Exception)
                         {
-
+                            fErrori = true;
                         }
                     }
                 }
@@ -427,7 +441,7 @@ namespace SolmeRo.Components.Pages.Reserved.ZIPPY.Export
                 // batch.
                 fCalcolaEsistenze = false;
                 fSpinnerVisible = false;
-                MsgInfo = "Generazione Dati terminata con successo";
+                MsgInfo = fErrori ? "Generazione Dati terminata con errori" : "Generazione Dati terminata con successo";
                 InfoDialogVisibility = true;
                 await InvokeAsync(StateHasChanged);
 
