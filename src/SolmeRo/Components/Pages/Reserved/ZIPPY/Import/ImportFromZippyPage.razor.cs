@@ -403,6 +403,7 @@ namespace SolmeRo.Components.Pages.Reserved.ZIPPY.Import
                 // One POST per pair of agent and import type, sent one after another and never in
                 // parallel. For example, 3 agents × 1 type give 3 requests, and the total time is
                 // the sum of their durations.
+                bool fErrore = false;
                 foreach(Agente ag in SelectedRows)
                 {
                     foreach (CodiceDescrizione r in SelectedTipiImport)
@@ -417,8 +418,11 @@ namespace SolmeRo.Components.Pages.Reserved.ZIPPY.Import
                         try
                         {
                             var response = await Http.PostAsJsonAsync("api/Zippy/GetDati", x);
+                            if (!response.IsSuccessStatusCode)
+                                fErrore = true;
                         } catch (Exception)
                         {
+                            fErrore = true;
 
                         }
                     }
@@ -428,7 +432,7 @@ namespace SolmeRo.Components.Pages.Reserved.ZIPPY.Import
 
                 // Set after all requests have been awaited. The dialog and the spinner change
                 // together in the single render below.
-                MsgInfo = "Importazione Dati terminata con successo";
+                MsgInfo = fErrore ? "Importazione Dati terminata con errori" : "Importazione Dati terminata con successo";
 
                 InfoDialogVisibility = true;
                 fSpinnerVisible = false;
