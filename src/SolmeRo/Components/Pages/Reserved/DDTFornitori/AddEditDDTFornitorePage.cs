@@ -1028,10 +1028,12 @@ namespace SolmeRo.Components.Pages.Reserved.DDTFornitori
                 {
                     // Picks the midpoint between the selected line number and the next higher one,
                     // so the new line sorts between them. Example: selected 1000, next 2000 gives
-                    // 1500; next 1000 and 1001 gives delta 0, so the new line gets 1000, the same
-                    // number as the selected one.
+                    // 1500; with no free number in between, the new line goes after the last one.
                     int deltaCalculus = (nextRiga - selRiga) / 2;
-                    CurrentRigaDDT.NumeroRiga = selRiga + deltaCalculus;
+                    if (deltaCalculus == 0)
+                        CurrentRigaDDT.NumeroRiga = SelectedRK.Righe.Max(x => x.NumeroRiga) + 1000;
+                    else
+                        CurrentRigaDDT.NumeroRiga = selRiga + deltaCalculus;
                 }
             }
             else

@@ -1224,9 +1224,12 @@ namespace SolmeRo.Components.Pages.Reserved.DocumentiAgenti
                 else
                 {
                     // Otherwise use the midpoint. For example, between 2000 and 3000 the new row
-                    // gets 2500.
+                    // gets 2500. With no free number in between, the row goes after the last one.
                     Double riga_rid = (numriganext - numrigaselezionata) / 2;
-                    CurrentRigaDocumentoAgente.NumeroRiga = numrigaselezionata + (int)riga_rid;
+                    if (riga_rid == 0)
+                        CurrentRigaDocumentoAgente.NumeroRiga = SelectedRK.Righe.Max(x => x.NumeroRiga) + 1000;
+                    else
+                        CurrentRigaDocumentoAgente.NumeroRiga = numrigaselezionata + (int)riga_rid;
                 }
             }
             else

@@ -862,9 +862,12 @@ namespace SolmeRo.Components.Pages.Reserved.ListeSpesa
                 {
                     // Integer division halves the gap. For example, 2500 and 2600 give a delta of
                     // 50 and a new row at 2550, so every insert into the same gap halves the
-                    // remaining space.
+                    // remaining space. With no free number left, the row goes after the last one.
                     int nDelta = (nRigaListaFine - nRigaLista) / 2;
-                    CurrentRigaListaSpesa.NumeroRiga = nRigaLista + nDelta;
+                    if (nDelta == 0)
+                        CurrentRigaListaSpesa.NumeroRiga = SelectedRK.Righe.Max(x => x.NumeroRiga) + 1000;
+                    else
+                        CurrentRigaListaSpesa.NumeroRiga = nRigaLista + nDelta;
                 }
             }
             else

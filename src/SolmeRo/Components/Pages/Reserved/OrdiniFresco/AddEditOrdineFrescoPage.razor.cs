@@ -372,10 +372,13 @@ namespace SolmeRo.Components.Pages.Reserved.OrdiniFresco
                 else
                 {
                     // Integer halving of the gap: with rows at 2000 and 3000, the new row gets
-                    // 2000 + 500 = 2500. A gap of 1 gives an increment of 0, so the new row gets
-                    // the same number as the selected one.
+                    // 2000 + 500 = 2500. A gap of 1 gives an increment of 0, so the new row goes
+                    // after the last one.
                     int incremento = ((int)sucnri - (int)rigselezionata) / 2;
-                    CurrentRigaOrdineFresco.NumeroRiga = (int)rigselezionata + incremento;
+                    if (incremento == 0)
+                        CurrentRigaOrdineFresco.NumeroRiga = SelectedRK.Righe.Max(x => x.NumeroRiga) + 1000;
+                    else
+                        CurrentRigaOrdineFresco.NumeroRiga = (int)rigselezionata + incremento;
                 }
 
             }
