@@ -48,7 +48,7 @@ namespace SolmeRo.Components.Pages.Reserved.DocumentiAgenti
         protected DocumentoAgente? SelectedRK { get; set; }
         /// <summary>
         /// The row being edited in the row dialog. In add mode it is a new object; after a double
-        /// click it is the grid's RowData for that row.
+        /// click it is a copy of the grid's RowData for that row.
         /// </summary>
         protected DettaglioDocumentoAgente CurrentRigaDocumentoAgente { get; set; } = new DettaglioDocumentoAgente();
 
@@ -1125,6 +1125,8 @@ namespace SolmeRo.Components.Pages.Reserved.DocumentiAgenti
                         currentrow.Sc1 = CurrentRigaDocumentoAgente.Sc1;
                         currentrow.Sc2 = CurrentRigaDocumentoAgente.Sc2;
                         currentrow.Sc3 = CurrentRigaDocumentoAgente.Sc3;
+                        currentrow.fAdAltroAgente = CurrentRigaDocumentoAgente.fAdAltroAgente;
+                        currentrow.CodiceAltroAgente = CurrentRigaDocumentoAgente.CodiceAltroAgente;
                     }
                 }
                 // Sorting by NumeroRiga puts a row inserted between two others in its right place.
@@ -1141,9 +1143,9 @@ namespace SolmeRo.Components.Pages.Reserved.DocumentiAgenti
         public void RigaDocumentoAgenteDoubleClickHandler(RecordDoubleClickEventArgs<DettaglioDocumentoAgente> args)
         {
             nAddEditRigaDocumentoAgente = 2;
-            // The grid row is edited through the same reference. Field changes show in the grid
-            // even before OK, and Annulla does not undo them.
-            CurrentRigaDocumentoAgente = args.RowData;
+            // The dialog edits a copy of the grid row, so changes reach the row only through OK.
+            CurrentRigaDocumentoAgente = new DettaglioDocumentoAgente();
+            MapHelper.CopyPropertiesTo(args.RowData, CurrentRigaDocumentoAgente);
             SelectedArticolo = ArrayArticoli.Where(a => a.ID == CurrentRigaDocumentoAgente.IDArticolo).FirstOrDefault() ?? new Articolo();
 
             // The unit list is rebuilt for the row's article, so its current unit is offered
