@@ -28,10 +28,9 @@ public class DDTReso
     [ForeignKey("Fornitore")]
     public string CodiceFornitore { get; set; } = string.Empty;
     /// <summary>
-    /// Starts as a new instance, so it is never null on a freshly built object. CodiceFornitore is
-    /// the foreign key column behind it.
+    /// Starts unset and is loaded by key. CodiceFornitore is the foreign key column behind it.
     /// </summary>
-    public virtual Fornitore Fornitore { get; set; } = new();
+    public virtual Fornitore Fornitore { get; set; } = null!;
 
     [Column("Trasporto a Cura")]
     public string TrasportoACura { get; set; } = string.Empty;

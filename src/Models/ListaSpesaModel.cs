@@ -16,7 +16,7 @@ public class ListaSpesa
     [Required()]
     [ForeignKey("Agente")]
     public string CodiceAgente { get; set; } = string.Empty;
-    public virtual Agente Agente { get; set; } = new();
+    public virtual Agente Agente { get; set; } = null!;
 
     [NotMapped]
     public bool fDefinitivo

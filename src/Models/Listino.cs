@@ -21,7 +21,11 @@ public class Listino
     [Column(Order = 2)]
     [ForeignKey("Articolo")]
     public string IDArticolo { get; set; } = string.Empty;
-    public virtual Articolo Articolo { get; set; } = new();
+    private Articolo? _articolo;
+    /// <summary>
+    /// Reads as an empty Articolo while none is set, so DescrizioneArticolo and IDTipoIVA can be read on a fresh row.
+    /// </summary>
+    public virtual Articolo Articolo { get => _articolo ?? new Articolo(); set => _articolo = value; }
 
     [Key]
     [Required]
