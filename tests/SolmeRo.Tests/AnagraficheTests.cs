@@ -168,6 +168,14 @@ public class AnagraficheTests : RecordPageTests
         Save(edit, "corrieri", ("RagioneSociale", "SDA Express Courier"));
         Assert.Equal("SDA Express Courier", Get<Corriere>("api/Corrieri/SDA").RagioneSociale);
 
+        // A code changed in the form does not overwrite the courier that has that code.
+        var renamed = Form<AddEditCorrierePage>("addeditcorriere", "EDIT|SDA");
+        HasValue(renamed, "RagioneSociale", "SDA Express Courier");
+        renamed.Set("input[name=Codice]", "BRT");
+        renamed.SubmitForm();
+        renamed.WaitForAssertion(() => Assert.Contains("Errore aggiornamento Corriere", renamed.Markup));
+        Assert.Equal("Bartolini", Get<Corriere>("api/Corrieri/BRT").RagioneSociale);
+
         var list = Render<CorrieriPage>();
         ShowsAll(list, "Bartolini", "SDA Express Courier");
         Open(list, "Bartolini", "addeditcorriere/EDIT|BRT");

@@ -207,6 +207,12 @@ public class DDTTests : DataServiceContext
         var edit = Render<TPage>(p => p.TryAdd("ParameterID", $"EDIT|{anno}|1"));
         edit.WaitForAssertion(() => Assert.Single(edit.FindAll("tr.e-row")));
         edit.InvokeAsync(() => edit.Find("tr.e-row").DoubleClick()).Wait();
+        // Annulla leaves the line as it was.
+        var shown = edit.Find(quantita).GetAttribute("value");
+        edit.Set(quantita, "9");
+        edit.PressButton("Annulla");
+        edit.InvokeAsync(() => edit.Find("tr.e-row").DoubleClick()).Wait();
+        Assert.Equal(shown, edit.Find(quantita).GetAttribute("value"));
         edit.Set(quantita, "6");
         edit.PressButton("OK");
         edit.SubmitForm();
