@@ -1074,6 +1074,7 @@ namespace SolmeRo.Components.Pages.Reserved.DDTFornitori
             {
                 RemoveDialogVisibility = true;
             }
+            await InvokeAsync(StateHasChanged);
         }
 
         private async void RemoveRigheDlgSiButtonClick(MouseEventArgs args)
@@ -1104,6 +1105,7 @@ namespace SolmeRo.Components.Pages.Reserved.DDTFornitori
         {
             await GridRigheDDT.ClearSelectionAsync();
             RemoveDialogVisibility = false;
+            await InvokeAsync(StateHasChanged);
         }
 
         protected void SetHttpTokenAndDb()

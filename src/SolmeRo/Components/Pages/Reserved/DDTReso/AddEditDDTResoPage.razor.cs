@@ -507,6 +507,7 @@ namespace SolmeRo.Components.Pages.Reserved.DDTReso
             }
 
 
+            await InvokeAsync(StateHasChanged);
         }
 
         private async void RemoveRigheDlgSiButtonClick(MouseEventArgs args)
@@ -536,6 +537,7 @@ namespace SolmeRo.Components.Pages.Reserved.DDTReso
             // rows.
             await GridRigheDDT.ClearSelectionAsync();
             RemoveDialogVisibility = false;
+            await InvokeAsync(StateHasChanged);
         }
 
         protected void SetHttpTokenAndDb()

@@ -530,6 +530,7 @@ namespace SolmeRo.Components.Pages.Reserved.DDTVendita
             {
                 RemoveDialogVisibility = true;
             }
+            await InvokeAsync(StateHasChanged);
         }
         private async void RemoveRigheDlgSiButtonClick(MouseEventArgs args)
         {
@@ -561,6 +562,7 @@ namespace SolmeRo.Components.Pages.Reserved.DDTVendita
         {
             await GridRigheDDT.ClearSelectionAsync();
             RemoveDialogVisibility = false;
+            await InvokeAsync(StateHasChanged);
         }
 
         protected void SetHttpTokenAndDb()

@@ -441,6 +441,7 @@ namespace SolmeRo.Components.Pages.Reserved.DocumentiAgenti
         {
             await Grid.ClearSelectionAsync();
             RemoveDialogVisibility = false;
+            await InvokeAsync(StateHasChanged);
         }
 
         /// <summary>

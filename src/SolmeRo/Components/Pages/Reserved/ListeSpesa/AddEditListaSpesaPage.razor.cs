@@ -907,6 +907,7 @@ namespace SolmeRo.Components.Pages.Reserved.ListeSpesa
             if (SelectedRows.Count > 0)
                 this.RemoveDialogVisibility = true;
 
+            await InvokeAsync(StateHasChanged);
         }
 
         private async void RemoveRigheDlgSiButtonClick(MouseEventArgs args)
@@ -940,6 +941,7 @@ namespace SolmeRo.Components.Pages.Reserved.ListeSpesa
             // a row that was marked for deletion.
             await this.GridRigheListaSpesa.ClearSelectionAsync();
             this.RemoveDialogVisibility = false;
+            await InvokeAsync(StateHasChanged);
         }
 
         private async void GoBackDlgSiButtonClick()

@@ -362,6 +362,7 @@ namespace SolmeRo.Components.Pages.Reserved.ListeSpesa
             {
                 RemoveDialogVisibility = true;
             }
+            await InvokeAsync(StateHasChanged);
         }
 
         private void ErrorDlgOKButtonClick()
@@ -375,6 +376,7 @@ namespace SolmeRo.Components.Pages.Reserved.ListeSpesa
             // selection.
             await Grid.ClearSelectionAsync();
             RemoveDialogVisibility = false;
+            await InvokeAsync(StateHasChanged);
         }
 
         private async void RemoveDlgSiButtonClick(Microsoft.AspNetCore.Components.Web.MouseEventArgs args)
@@ -421,13 +423,20 @@ namespace SolmeRo.Components.Pages.Reserved.ListeSpesa
                 {
                     // Same role split as the first load: "U" reloads all lists, others reload only
                     // their own.
-                    if (UserRole == "U")
+                    try
                     {
-                        Array_ListeSpesa = await Http.GetFromJsonAsync<List<Models.ListaSpesa>>($"api/ListeSpesa/GetAll/*ALL*") ?? new List<Models.ListaSpesa>();
+                        if (UserRole == "U")
+                        {
+                            Array_ListeSpesa = await Http.GetFromJsonAsync<List<Models.ListaSpesa>>($"api/ListeSpesa/GetAll/*ALL*") ?? new List<Models.ListaSpesa>();
+                        }
+                        else
+                        {
+                            Array_ListeSpesa = await Http.GetFromJsonAsync<List<Models.ListaSpesa>>($"api/ListeSpesa/GetAll/{CodiceUtente}") ?? new List<Models.ListaSpesa>();
+                        }
                     }
-                    else
+                    catch (Exception)
                     {
-                        Array_ListeSpesa = await Http.GetFromJsonAsync<List<Models.ListaSpesa>>($"api/ListeSpesa/GetAll/{CodiceUtente}") ?? new List<Models.ListaSpesa>();
+                        // If the reload fails, the grid keeps its current rows.
                     }
                 }
             }
@@ -450,7 +459,17 @@ namespace SolmeRo.Components.Pages.Reserved.ListeSpesa
 
                 // The report is fetched as a string, which is handed unchanged to the JavaScript
                 // saveAsFile function. The URL also carries UserName alongside the agent code.
-                string strPDF = await Http.GetStringAsync("/api/ListeSpesa/GetReport/" + UserName + "/" + SelectedRows[0].CodiceAgente);
+                string strPDF;
+                try
+                {
+                    strPDF = await Http.GetStringAsync("/api/ListeSpesa/GetReport/" + UserName + "/" + SelectedRows[0].CodiceAgente);
+                }
+                catch (Exception)
+                {
+                    PrintWaitVisible = false;
+                    await InvokeAsync(StateHasChanged);
+                    return;
+                }
 
                 // The spinner is hidden before the file is saved, so it does not stay visible
                 // while the save runs.

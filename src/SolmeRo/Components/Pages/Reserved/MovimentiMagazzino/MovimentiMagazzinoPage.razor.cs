@@ -485,6 +485,7 @@ namespace SolmeRo.Components.Pages.Reserved.MovimentiMagazzino
                 // With nothing selected no dialog opens and nothing else happens.
                 this.RemoveDialogVisibility = true;
             }
+            await InvokeAsync(StateHasChanged);
         }
 
         private async void onPrintClick(Microsoft.AspNetCore.Components.Web.MouseEventArgs args)
@@ -536,6 +537,7 @@ namespace SolmeRo.Components.Pages.Reserved.MovimentiMagazzino
             // empty selection.
             await this.Grid.ClearSelectionAsync();
             this.RemoveDialogVisibility = false;
+            await InvokeAsync(StateHasChanged);
         }
 
         private async void RemoveDlgSiButtonClick(Microsoft.AspNetCore.Components.Web.MouseEventArgs args)

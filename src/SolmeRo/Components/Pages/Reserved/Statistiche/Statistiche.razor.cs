@@ -269,16 +269,25 @@ public class StatistichePage : ComponentBase
 			// starts.
 			await InvokeAsync(StateHasChanged);
 
-			if (TipoStatistica == "S")
+			try
 			{
-				// Dates go into the path as yyyy-MM-dd. For example, agent A01 from 1 March to 31
-				// March 2024 gives /api/Agenti/GetReportStatistica/A01/2024-03-01/2024-03-31/PDF.
-				// The agent code is concatenated into the path as it is, without escaping.
-				retrep = await Http.GetStringAsync("/api/Agenti/GetReportStatistica/" + CodiceAgenteFilter + "/" + dtStart.ToString("yyyy-MM-dd") + "/" + dtEnd.ToString("yyyy-MM-dd") + "/PDF");
+				if (TipoStatistica == "S")
+				{
+					// Dates go into the path as yyyy-MM-dd. For example, agent A01 from 1 March to 31
+					// March 2024 gives /api/Agenti/GetReportStatistica/A01/2024-03-01/2024-03-31/PDF.
+					// The agent code is concatenated into the path as it is, without escaping.
+					retrep = await Http.GetStringAsync("/api/Agenti/GetReportStatistica/" + CodiceAgenteFilter + "/" + dtStart.ToString("yyyy-MM-dd") + "/" + dtEnd.ToString("yyyy-MM-dd") + "/PDF");
+				}
+				else
+				{
+					retrep = await Http.GetStringAsync("/api/Agenti/GetReportProspetto/" + CodiceAgenteFilter + "/" + dtStart.ToString("yyyy-MM-dd") + "/" + dtEnd.ToString("yyyy-MM-dd") + "/PDF");
+				}
 			}
-			else
+			catch (Exception)
 			{
-				retrep = await Http.GetStringAsync("/api/Agenti/GetReportProspetto/" + CodiceAgenteFilter + "/" + dtStart.ToString("yyyy-MM-dd") + "/" + dtEnd.ToString("yyyy-MM-dd") + "/PDF");
+				fSpinnerVisible = false;
+				await InvokeAsync(StateHasChanged);
+				return;
 			}
 
 			try

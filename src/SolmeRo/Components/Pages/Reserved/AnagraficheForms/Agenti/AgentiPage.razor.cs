@@ -689,8 +689,15 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
                 }
                 else
                 {
-                    var list = await Http.GetFromJsonAsync<List<Agente>>($"api/Agenti/GetAll/OK_CHECK");
-                    Array_Agenti = list ?? new List<Agente>();
+                    try
+                    {
+                        var list = await Http.GetFromJsonAsync<List<Agente>>($"api/Agenti/GetAll/OK_CHECK");
+                        Array_Agenti = list ?? new List<Agente>();
+                    }
+                    catch (Exception)
+                    {
+                        // If the reload fails, the grid keeps its current rows.
+                    }
                 }
             }
             // The re-render runs whether or not anything was deleted, so the closed dialog and any

@@ -130,6 +130,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
             {
                 RemoveDialogVisibility = true;
             }
+            await InvokeAsync(StateHasChanged);
         }
 
         private void ErrorDlgOKButtonClick()

@@ -586,10 +586,10 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Articoli
             // On success it returns to the supplier's list.
             if (MsgError != "")
             {
-                // This assignment follows an await inside an async void handler. Whether the
-                // dialog appears depends on the component re-rendering after the handler's
-                // callback.
+                // This assignment follows an await inside an async void handler, so the
+                // re-render is requested here to show the dialog.
                 ErrorDialogVisibility = true;
+                await InvokeAsync(StateHasChanged);
             }
             else
             {

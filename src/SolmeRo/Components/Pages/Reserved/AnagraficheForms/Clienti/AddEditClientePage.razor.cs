@@ -238,6 +238,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Clienti
             {
                 RemoveDialogVisibility = true;
             }
+            await InvokeAsync(StateHasChanged);
         }
 
         public void IndirizzoDoubleClickHandler(RecordDoubleClickEventArgs<ClienteIndirizzo> args)
@@ -254,6 +255,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Clienti
         {
             await GridIndirizzi.ClearSelectionAsync();
             RemoveDialogVisibility = false;
+            await InvokeAsync(StateHasChanged);
         }
 
         private async void RemoveDlgSiButtonClick(MouseEventArgs args)
@@ -300,7 +302,14 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Clienti
                 {
                     // The address list is reloaded only when every delete succeeded; after any
                     // error the grid keeps its old rows.
-                    SelectedRK.Indirizzi = await Http.GetFromJsonAsync<List<ClienteIndirizzo>>("api/ClientiIndirizzi/GetByCliente/" + SelectedRK.Codice) ?? new List<ClienteIndirizzo>();
+                    try
+                    {
+                        SelectedRK.Indirizzi = await Http.GetFromJsonAsync<List<ClienteIndirizzo>>("api/ClientiIndirizzi/GetByCliente/" + SelectedRK.Codice) ?? new List<ClienteIndirizzo>();
+                    }
+                    catch (Exception)
+                    {
+                        // If the reload fails, the grid keeps its current rows.
+                    }
                 }
             }
 

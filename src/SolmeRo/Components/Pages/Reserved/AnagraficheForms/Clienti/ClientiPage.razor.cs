@@ -381,6 +381,7 @@ public class ClientiPage : ComponentBase
     {
         await Grid.ClearSelectionAsync();
         RemoveDialogVisibility = false;
+        await InvokeAsync(StateHasChanged);
     }
 
     /// <summary>

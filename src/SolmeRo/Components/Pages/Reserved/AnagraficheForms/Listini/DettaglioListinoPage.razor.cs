@@ -152,6 +152,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Listini
                 fRimuoviInTuttiIListini = false;
                 RemoveDialogVisibility = true;
             }
+            await InvokeAsync(StateHasChanged);
         }
 
         private void ErrorDlgOKButtonClick()
@@ -162,6 +163,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Listini
         {
             await Grid.ClearSelectionAsync();
             RemoveDialogVisibility = false;
+            await InvokeAsync(StateHasChanged);
         }
         /// <summary>
         /// Closes the dialog first so it does not reopen on the next render while the deletes are

@@ -451,6 +451,7 @@ namespace SolmeRo.Components.Pages.Reserved.ZIPPY.Export
                 // This is the validation message for an empty agent or category selection.
                 MsgInfo = "Seleziona uno o piu' Agenti e uno o piu' Tipi di Export prima di avviare la funzione";
                 InfoDialogVisibility = true;
+                await InvokeAsync(StateHasChanged);
             }
         }
         /// <summary>

@@ -445,6 +445,7 @@ namespace SolmeRo.Components.Pages.Reserved.ZIPPY.Import
                 // relies on the re-render that follows the handler's awaits.
                 MsgInfo = "Seleziona uno o piu' Agenti e uno o piu' tipi di Import prima di avviare la funzione";
                 InfoDialogVisibility = true;
+                await InvokeAsync(StateHasChanged);
             }
         }
          /// <summary>
