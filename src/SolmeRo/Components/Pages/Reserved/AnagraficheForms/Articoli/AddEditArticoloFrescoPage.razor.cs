@@ -479,6 +479,8 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Articoli
                     {
 
                         string msg = e.Message;
+                        // A failed load of the article opens an empty form in add mode.
+                        SelectedRK ??= new ArticoloFresco();
 
                     }
                 }
