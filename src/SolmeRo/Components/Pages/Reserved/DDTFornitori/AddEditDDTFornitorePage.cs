@@ -929,6 +929,7 @@ namespace SolmeRo.Components.Pages.Reserved.DDTFornitori
                         row.IDUm = CurrentRigaDDT.IDUm;
                         row.Quantita = CurrentRigaDDT.Quantita;
                         row.Prezzo= CurrentRigaDDT.Prezzo;
+                        row.Costo = CurrentRigaDDT.Costo;
                         row.IVA = CurrentRigaDDT.IVA;
                     }
                 }
@@ -952,9 +953,10 @@ namespace SolmeRo.Components.Pages.Reserved.DDTFornitori
         public async void RigaDDTDoubleClickHandler(RecordDoubleClickEventArgs<DettaglioDDTFornitore> args)
         {
             nAddEditRigaDDT = 2;
-            // CurrentRigaDDT is the very object held in SelectedRK.Righe, so edits typed in the
-            // dialog change the stored line even before OK, and Annulla does not undo them.
-            CurrentRigaDDT = args.RowData;
+            // CurrentRigaDDT is a copy of the line held in SelectedRK.Righe, so edits typed in the
+            // dialog reach the stored line only on OK, and Annulla discards them.
+            CurrentRigaDDT = new DettaglioDDTFornitore();
+            MapHelper.CopyPropertiesTo(args.RowData, CurrentRigaDDT);
             // The unit list is rebuilt for the line's article so the unit dropdown shows valid
             // choices; a line with no matching article gets two empty entries.
             SelectedArticolo = ArrayArticoli.Where(a => a.ID == CurrentRigaDDT.IDArticolo).FirstOrDefault() ?? new Models.Articolo();
@@ -1026,10 +1028,12 @@ namespace SolmeRo.Components.Pages.Reserved.DDTFornitori
                 {
                     // Picks the midpoint between the selected line number and the next higher one,
                     // so the new line sorts between them. Example: selected 1000, next 2000 gives
-                    // 1500; next 1000 and 1001 gives delta 0, so the new line gets 1000, the same
-                    // number as the selected one.
+                    // 1500; with no free number in between, the new line goes after the last one.
                     int deltaCalculus = (nextRiga - selRiga) / 2;
-                    CurrentRigaDDT.NumeroRiga = selRiga + deltaCalculus;
+                    if (deltaCalculus == 0)
+                        CurrentRigaDDT.NumeroRiga = SelectedRK.Righe.Max(x => x.NumeroRiga) + 1000;
+                    else
+                        CurrentRigaDDT.NumeroRiga = selRiga + deltaCalculus;
                 }
             }
             else
@@ -1070,6 +1074,7 @@ namespace SolmeRo.Components.Pages.Reserved.DDTFornitori
             {
                 RemoveDialogVisibility = true;
             }
+            await InvokeAsync(StateHasChanged);
         }
 
         private async void RemoveRigheDlgSiButtonClick(MouseEventArgs args)
@@ -1100,6 +1105,7 @@ namespace SolmeRo.Components.Pages.Reserved.DDTFornitori
         {
             await GridRigheDDT.ClearSelectionAsync();
             RemoveDialogVisibility = false;
+            await InvokeAsync(StateHasChanged);
         }
 
         protected void SetHttpTokenAndDb()

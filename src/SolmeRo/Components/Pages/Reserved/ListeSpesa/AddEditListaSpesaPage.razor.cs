@@ -803,9 +803,10 @@ namespace SolmeRo.Components.Pages.Reserved.ListeSpesa
         public void RigaListaSpesaDoubleClickHandler(RecordDoubleClickEventArgs<DettaglioListaSpesa> args)
         {
             nAddEditRigaListaSpesa = 2;
-            // The edit dialog works on the grid's RowData for the double-clicked row. The list row
+            // The edit dialog works on a copy of the grid's RowData for the double-clicked row. The list row
             // itself is updated only when OK is pressed.
-            CurrentRigaListaSpesa = args.RowData;
+            CurrentRigaListaSpesa = new DettaglioListaSpesa();
+            Helpers.MapHelper.CopyPropertiesTo(args.RowData, CurrentRigaListaSpesa);
             HeaderDialogRigaListaSpesa = "Modifica riga Lista Spesa";
             AddEditRigaListaSpesaVisible = true;
         }
@@ -861,9 +862,12 @@ namespace SolmeRo.Components.Pages.Reserved.ListeSpesa
                 {
                     // Integer division halves the gap. For example, 2500 and 2600 give a delta of
                     // 50 and a new row at 2550, so every insert into the same gap halves the
-                    // remaining space.
+                    // remaining space. With no free number left, the row goes after the last one.
                     int nDelta = (nRigaListaFine - nRigaLista) / 2;
-                    CurrentRigaListaSpesa.NumeroRiga = nRigaLista + nDelta;
+                    if (nDelta == 0)
+                        CurrentRigaListaSpesa.NumeroRiga = SelectedRK.Righe.Max(x => x.NumeroRiga) + 1000;
+                    else
+                        CurrentRigaListaSpesa.NumeroRiga = nRigaLista + nDelta;
                 }
             }
             else
@@ -903,6 +907,7 @@ namespace SolmeRo.Components.Pages.Reserved.ListeSpesa
             if (SelectedRows.Count > 0)
                 this.RemoveDialogVisibility = true;
 
+            await InvokeAsync(StateHasChanged);
         }
 
         private async void RemoveRigheDlgSiButtonClick(MouseEventArgs args)
@@ -936,6 +941,7 @@ namespace SolmeRo.Components.Pages.Reserved.ListeSpesa
             // a row that was marked for deletion.
             await this.GridRigheListaSpesa.ClearSelectionAsync();
             this.RemoveDialogVisibility = false;
+            await InvokeAsync(StateHasChanged);
         }
 
         private async void GoBackDlgSiButtonClick()

@@ -269,9 +269,9 @@ namespace SolmeRo.Components.Pages.Reserved.OrdiniFresco
                 if (nAddEditRigaOrdineFresco == 2)  //Edit
                 {
                     AddEditRigaOrdineFrescoVisible = false;
-                    // Rows are matched by product code, and the first row with that code is the
-                    // one updated.
-                    DettaglioOrdineFresco? RigaDaAggiornare = SelectedRK.Righe.Where(r => r.CodiceProdottoFresco == CurrentRigaOrdineFresco.CodiceProdottoFresco).FirstOrDefault();
+                    // The row is matched by reference, since the dialog edits the instance held
+                    // in Righe.
+                    DettaglioOrdineFresco? RigaDaAggiornare = SelectedRK.Righe.Where(r => ReferenceEquals(r, CurrentRigaOrdineFresco)).FirstOrDefault();
                     if (RigaDaAggiornare != null)
                     {
                         RigaDaAggiornare.CodiceProdottoFresco = CurrentRigaOrdineFresco.CodiceProdottoFresco;
@@ -372,10 +372,13 @@ namespace SolmeRo.Components.Pages.Reserved.OrdiniFresco
                 else
                 {
                     // Integer halving of the gap: with rows at 2000 and 3000, the new row gets
-                    // 2000 + 500 = 2500. A gap of 1 gives an increment of 0, so the new row gets
-                    // the same number as the selected one.
+                    // 2000 + 500 = 2500. A gap of 1 gives an increment of 0, so the new row goes
+                    // after the last one.
                     int incremento = ((int)sucnri - (int)rigselezionata) / 2;
-                    CurrentRigaOrdineFresco.NumeroRiga = (int)rigselezionata + incremento;
+                    if (incremento == 0)
+                        CurrentRigaOrdineFresco.NumeroRiga = SelectedRK.Righe.Max(x => x.NumeroRiga) + 1000;
+                    else
+                        CurrentRigaOrdineFresco.NumeroRiga = (int)rigselezionata + incremento;
                 }
 
             }
@@ -409,6 +412,7 @@ namespace SolmeRo.Components.Pages.Reserved.OrdiniFresco
             {
                 //Conferma la cancellazione delle righe
                 RemoveDialogVisibility = true;
+                await InvokeAsync(StateHasChanged);
             }
         }
         //----------Button Si Remove Righe selected---
@@ -439,6 +443,7 @@ namespace SolmeRo.Components.Pages.Reserved.OrdiniFresco
             // selection.
             await GridRigheOrdineFresco.ClearSelectionAsync();    //clear selection
             RemoveDialogVisibility = false;         //close dialog
+            await InvokeAsync(StateHasChanged);
         }
         //----------Button Si GoBack
         private async void GoBackDlgSiButtonClick()

@@ -130,6 +130,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
             {
                 RemoveDialogVisibility = true;
             }
+            await InvokeAsync(StateHasChanged);
         }
 
         private void ErrorDlgOKButtonClick()
@@ -142,6 +143,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
         {
             await Grid.ClearSelectionAsync();
             RemoveDialogVisibility = false;
+            await InvokeAsync(StateHasChanged);
         }
 
 
