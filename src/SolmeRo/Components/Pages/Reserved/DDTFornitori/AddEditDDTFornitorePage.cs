@@ -1029,11 +1029,11 @@ namespace SolmeRo.Components.Pages.Reserved.DDTFornitori
                     // Picks the midpoint between the selected line number and the next higher one,
                     // so the new line sorts between them. Example: selected 1000, next 2000 gives
                     // 1500; with no free number in between, the new line goes after the last one.
-                    int deltaCalculus = (nextRiga - selRiga) / 2;
-                    if (deltaCalculus == 0)
+                    int delta = (nextRiga - selRiga) / 2;
+                    if (delta == 0)
                         CurrentRigaDDT.NumeroRiga = SelectedRK.Righe.Max(x => x.NumeroRiga) + 1000;
                     else
-                        CurrentRigaDDT.NumeroRiga = selRiga + deltaCalculus;
+                        CurrentRigaDDT.NumeroRiga = selRiga + delta;
                 }
             }
             else

@@ -343,27 +343,27 @@ namespace SolmeRo.Components.Pages.Reserved.OrdiniFresco
             {
                 //inserimento riga preceduta da riga selezionata
                 int rigselezionata = GridRigheOrdineFresco.SelectedRecords[0].NumeroRiga;
-                int sucnri = (int)rigselezionata;
-                // This finds the smallest NumeroRiga greater than the selected one. sucnri still
+                int rigasuccessiva = rigselezionata;
+                // This finds the smallest NumeroRiga greater than the selected one. rigasuccessiva still
                 // equal to the selected value means no later row exists.
                 foreach (var r in SelectedRK.Righe)
                 {
                     if (r.NumeroRiga > rigselezionata)
                     {
-                        if (sucnri == rigselezionata)
+                        if (rigasuccessiva == rigselezionata)
                         {
-                            sucnri = r.NumeroRiga;
+                            rigasuccessiva = r.NumeroRiga;
                         }
                         else
                         {
-                            if (sucnri > r.NumeroRiga)
+                            if (rigasuccessiva > r.NumeroRiga)
                             {
-                                sucnri = r.NumeroRiga;
+                                rigasuccessiva = r.NumeroRiga;
                             }
                         }
                     }
                 }
-                if (sucnri == rigselezionata)
+                if (rigasuccessiva == rigselezionata)
                 {
                     // If the selected row is the last one, the new row goes 1000 after it; for
                     // example 3000 gives 4000.
@@ -374,11 +374,11 @@ namespace SolmeRo.Components.Pages.Reserved.OrdiniFresco
                     // Integer halving of the gap: with rows at 2000 and 3000, the new row gets
                     // 2000 + 500 = 2500. A gap of 1 gives an increment of 0, so the new row goes
                     // after the last one.
-                    int incremento = ((int)sucnri - (int)rigselezionata) / 2;
+                    int incremento = (rigasuccessiva - rigselezionata) / 2;
                     if (incremento == 0)
                         CurrentRigaOrdineFresco.NumeroRiga = SelectedRK.Righe.Max(x => x.NumeroRiga) + 1000;
                     else
-                        CurrentRigaOrdineFresco.NumeroRiga = (int)rigselezionata + incremento;
+                        CurrentRigaOrdineFresco.NumeroRiga = rigselezionata + incremento;
                 }
 
             }

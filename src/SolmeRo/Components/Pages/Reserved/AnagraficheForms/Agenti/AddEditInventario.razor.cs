@@ -436,8 +436,7 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Agenti
             if (array_param[0] != "NEW")
             {
                 // Modo EDIT : carica Record 
-                var Existing1 = await Http.GetFromJsonAsync<ArticoloInventario>($"api/ArticoliInventario/{array_param[1]}/{array_param[2]}/{array_param[3]}") ?? new ArticoloInventario();
-                var ExistingRK = Existing1;
+                var ExistingRK = await Http.GetFromJsonAsync<ArticoloInventario>($"api/ArticoliInventario/{array_param[1]}/{array_param[2]}/{array_param[3]}") ?? new ArticoloInventario();
 
                 // Edit mode needs the returned record to match the agent, the article and the
                 // date. The date is compared as yyyy-MM-dd text, so a record whose date is 2 March

@@ -445,18 +445,18 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Articoli
                         var response = await Http.GetFromJsonAsync<ArticoloFresco>("api/ArticoliFresco/" + array_param[2]);
                         // A null response becomes an empty article, whose Codice cannot equal the
                         // requested code. The page then falls back to add mode.
-                        ArticoloFresco ArticoliFrescos = response ?? new ArticoloFresco();
+                        ArticoloFresco articoloFresco = response ?? new ArticoloFresco();
                         // The record counts as existing only when the returned code matches the
                         // requested one exactly. Otherwise the form opens empty and saving will
                         // POST a new record.
-                        if (ArticoliFrescos.Codice == array_param[2])
+                        if (articoloFresco.Codice == array_param[2])
                         {
                             fAddRecord = false;
                             // The loaded data is copied into a new instance, and the form is bound
                             // to that copy.
                             SelectedRK = new ArticoloFresco();
 
-                            ArticoliFrescos.CopyPropertiesTo<ArticoloFresco, ArticoloFresco>(SelectedRK);
+                            articoloFresco.CopyPropertiesTo<ArticoloFresco, ArticoloFresco>(SelectedRK);
 
 
                             // Loads the linked product only to fill the autocomplete text with its

@@ -474,8 +474,8 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Articoli
             try
             {
                 // The supplier code goes into the URL path as is.
-                var conti = await Http.GetFromJsonAsync<List<Articolo>>($"api/Articoli/GetAll/{CodiceFornitoreFilter}");
-                Array_Articoli = conti ?? new List<Articolo>();
+                var articoli = await Http.GetFromJsonAsync<List<Articolo>>($"api/Articoli/GetAll/{CodiceFornitoreFilter}");
+                Array_Articoli = articoli ?? new List<Articolo>();
             }
             catch (Exception e)
             {
@@ -622,8 +622,8 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Articoli
                     // Ricarica la lista rispetto al fornitore selezionato
                     try
                     {
-                        var conti = await Http.GetFromJsonAsync<List<Articolo>>($"api/Articoli/GetAll/{CodiceFornitoreFilter}");
-                        Array_Articoli = conti ?? new List<Articolo>();
+                        var articoli = await Http.GetFromJsonAsync<List<Articolo>>($"api/Articoli/GetAll/{CodiceFornitoreFilter}");
+                        Array_Articoli = articoli ?? new List<Articolo>();
                     }
                     catch (Exception)
                     {

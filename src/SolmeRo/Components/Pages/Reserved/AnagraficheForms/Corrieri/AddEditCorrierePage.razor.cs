@@ -344,11 +344,11 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Corrieri
                     array_param[1] = array_param[1].Replace("'", "");
                     // A null response is replaced by a new Corriere, so the Codice check below
                     // always has an object to compare.
-                    Corriere emptyCorriere = await Http.GetFromJsonAsync<Corriere>($"api/Corrieri/{array_param[1]}") ?? new Corriere();
+                    Corriere corriere = await Http.GetFromJsonAsync<Corriere>($"api/Corrieri/{array_param[1]}") ?? new Corriere();
                     // Only a returned record whose Codice equals the requested code switches the
                     // page to edit mode. Any other result, including a null response, opens an
                     // empty form in add mode.
-                    if (emptyCorriere.Codice != array_param[1])
+                    if (corriere.Codice != array_param[1])
                     {
                         SelectedRK = new Corriere();
                         this.fAddRecord = true;
@@ -356,19 +356,19 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Corrieri
                     else
                     {
                         this.fAddRecord = false;
-                        LoadedCodice = emptyCorriere.Codice;
+                        LoadedCodice = corriere.Codice;
                         SelectedRK = new Corriere();
                         // The form binds to its own new instance, filled by copying properties
                         // from the loaded record.
-                        MapHelper.CopyPropertiesTo<Corriere, Corriere>(emptyCorriere, SelectedRK);
+                        MapHelper.CopyPropertiesTo<Corriere, Corriere>(corriere, SelectedRK);
                     }
                 }
                 catch (Exception ex)
                 {
-                    string jsonstring = ex.Message;
+                    string errorMessage = ex.Message;
                     SelectedRK = new Corriere();
                     this.fAddRecord = true;
-                    MsgError = "Errore lettura Corriere: " + jsonstring;
+                    MsgError = "Errore lettura Corriere: " + errorMessage;
                     ErrorDialogVisibility = true;
                 }
             }

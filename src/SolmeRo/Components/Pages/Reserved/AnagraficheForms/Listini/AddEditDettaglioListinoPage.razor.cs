@@ -499,11 +499,11 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Listini
             // sets the bearer token every call below depends on.
             SetHttpTokenAndDb();
             //***LISTINO
-            TestataListino curr = await Http.GetFromJsonAsync<TestataListino>("api/TestateListini/" + IDListinoParam);
-            CurrentListino = curr ?? new TestataListino();
+            TestataListino testata = await Http.GetFromJsonAsync<TestataListino>("api/TestateListini/" + IDListinoParam);
+            CurrentListino = testata ?? new TestataListino();
             //***ARRAY ARTICOLI.
-            List < Articolo > arra = await Http.GetFromJsonAsync<List<Articolo>>("api/Articoli/GetAll/**");
-            ArrayArticoli = arra ?? new List<Articolo>();
+            List < Articolo > articoli = await Http.GetFromJsonAsync<List<Articolo>>("api/Articoli/GetAll/**");
+            ArrayArticoli = articoli ?? new List<Articolo>();
 
             // Any action other than "NEW" is treated as a lookup of an existing row, whatever its
             // text.
@@ -541,9 +541,9 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Listini
                         fAddRecord = true;
                     }
                 }
-                catch (Exception fwk)
+                catch (Exception ex)
                 {
-                    string Messaggio = fwk.Message;
+                    string Messaggio = ex.Message;
                     SelectedRK = new Listino();
                     SelectedRK.IDListino = IDListinoParam;
                     SelectedRK.Scaglione = 999999;

@@ -75,10 +75,10 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Listini
                 {
                     // On any load failure an empty record is shown in add mode and the error
                     // dialog reports the failure.
-                    var errrr = err.Message;
+                    var errore = err.Message;
                     SelectedRK = new Models.TestataListino();
                     fAddRecord = true;
-                    MsgError = "Errore caricamento Listino: " + errrr;
+                    MsgError = "Errore caricamento Listino: " + errore;
                     ErrorDialogVisibility = true;
                 }
             }

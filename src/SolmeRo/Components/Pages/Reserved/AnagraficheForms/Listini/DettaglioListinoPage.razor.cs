@@ -67,8 +67,8 @@ namespace SolmeRo.Components.Pages.Reserved.AnagraficheForms.Listini
 
             try
             {
-                var QValue1 = await Http.GetFromJsonAsync<TestataListino>("api/TestateListini/" + ParameterID);
-                CurrentListino = (QValue1 != null) ? QValue1 : new TestataListino();
+                var testata = await Http.GetFromJsonAsync<TestataListino>("api/TestateListini/" + ParameterID);
+                CurrentListino = (testata != null) ? testata : new TestataListino();
             }
             catch (Exception)
             {

@@ -339,8 +339,8 @@ namespace SolmeRo.Components.Pages.Reserved.TabelleForms.Banche
                 {
                     // A failed load or a missing second segment ends here with SelectedRK still
                     // null, so the spinner branch keeps rendering and the error dialog opens.
-                    var xx = ex.Message;
-                    MsgError = "Errore lettura Banca: " + xx;
+                    var errore = ex.Message;
+                    MsgError = "Errore lettura Banca: " + errore;
                     ErrorDialogVisibility = true;
                 }
             }
@@ -398,7 +398,7 @@ namespace SolmeRo.Components.Pages.Reserved.TabelleForms.Banche
             {
                 try
                 {
-                    var ret = await Http.PostAsJsonAsync("api/Banche", (Models.Banca)SelectedRK);
+                    var ret = await Http.PostAsJsonAsync("api/Banche", SelectedRK);
                     // A non-success status and a thrown exception produce the same message, so the
                     // dialog never tells them apart.
                     if (!ret.IsSuccessStatusCode)
@@ -418,7 +418,7 @@ namespace SolmeRo.Components.Pages.Reserved.TabelleForms.Banche
                 {
                     // The URL is built from the Codice loaded with the record, so the PUT targets
                     // the loaded bank even if the form's Codice was edited.
-                    var ret = await Http.PutAsJsonAsync("api/Banche/" + CodiceCaricato, (Models.Banca)SelectedRK);
+                    var ret = await Http.PutAsJsonAsync("api/Banche/" + CodiceCaricato, SelectedRK);
                     if (!ret.IsSuccessStatusCode)
                     {
                         MsgError = "Errore aggiornamento Banca: " + SelectedRK.Descrizione;

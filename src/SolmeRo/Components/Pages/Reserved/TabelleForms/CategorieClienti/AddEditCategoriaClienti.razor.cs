@@ -265,27 +265,27 @@ namespace SolmeRo.Components.Pages.Reserved.TabelleForms.CategorieClienti
                 array_param[1] = array_param[1].Replace("'", "");
                 // A null body or an error status becomes an empty model, so its Codice will not
                 // match the requested code and the page falls through to add mode.
-                Models.CategoriaClienti recordattuale_rkds;
+                Models.CategoriaClienti recordAttuale;
                 try
                 {
-                    recordattuale_rkds = (await Http.GetFromJsonAsync<Models.CategoriaClienti>("api/CategorieClienti/" + array_param[1]))
+                    recordAttuale = (await Http.GetFromJsonAsync<Models.CategoriaClienti>("api/CategorieClienti/" + array_param[1]))
                         ?? new Models.CategoriaClienti();
                 }
                 catch (HttpRequestException)
                 {
-                    recordattuale_rkds = new Models.CategoriaClienti();
+                    recordAttuale = new Models.CategoriaClienti();
                 }
 
                 // Edit mode is entered only when the server returns the very code that was
                 // requested. Any other result opens a blank form in add mode.
-                if (recordattuale_rkds.Codice == array_param[1])
+                if (recordAttuale.Codice == array_param[1])
                 {
                     fAddRecord = false;
                     // The fetched record is copied into a fresh instance, and the form binds to
                     // that copy.
                     SelectedRK = new Models.CategoriaClienti();
                     // Copia dati in SelectedRK
-                    MapHelper.CopyPropertiesTo(recordattuale_rkds, SelectedRK);
+                    MapHelper.CopyPropertiesTo(recordAttuale, SelectedRK);
                 }
                 else
                 {

@@ -718,27 +718,27 @@ else
             // Variazione
             array_param[1] = array_param[1].Replace("'", "");
             // Recupera il record da passare al stato di variazione
-            CausaleMagazzino RkCms = null;
+            CausaleMagazzino causale = null;
             try
             {
-                RkCms = await Http.GetFromJsonAsync<CausaleMagazzino>("api/CausaliMagazzino/" + array_param[1]);
+                causale = await Http.GetFromJsonAsync<CausaleMagazzino>("api/CausaliMagazzino/" + array_param[1]);
             }
             catch (System.Net.Http.HttpRequestException)
             {
-                RkCms = null;
+                causale = null;
             }
-            if (RkCms == null)
+            if (causale == null)
             {
-                RkCms = new CausaleMagazzino();
+                causale = new CausaleMagazzino();
             }
 
             // Esamina se trovato il record richiesto
-            if (RkCms.Codice == array_param[1])
+            if (causale.Codice == array_param[1])
             {
                 fAddRecord = false;
                 // Imposta lo stato di variazione
                 SelectedRK = new();
-                MapHelper.CopyPropertiesTo(RkCms, SelectedRK);
+                MapHelper.CopyPropertiesTo(causale, SelectedRK);
             }
             else
             {
