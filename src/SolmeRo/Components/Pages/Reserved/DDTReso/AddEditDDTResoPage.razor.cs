@@ -368,21 +368,8 @@ namespace SolmeRo.Components.Pages.Reserved.DDTReso
             nAddEditRigaDDT = 2;
             // The dialog edits a copy of the grid's row, and the unit list is rebuilt from that
             // row's article.
-            CurrentRigaDDT = new DettaglioDDTReso()
-            {
-                NumeroRiga = args.RowData.NumeroRiga,
-                TipoRiga = args.RowData.TipoRiga,
-                IDArticolo = args.RowData.IDArticolo,
-                Descrizione = args.RowData.Descrizione,
-                Aggiuntiva = args.RowData.Aggiuntiva,
-                IDUm = args.RowData.IDUm,
-                Quantita = args.RowData.Quantita,
-                Prezzo = args.RowData.Prezzo,
-                IVA = args.RowData.IVA,
-                IDMagazzino = args.RowData.IDMagazzino,
-                Anno = args.RowData.Anno,
-                Numero = args.RowData.Numero
-            };
+            CurrentRigaDDT = new DettaglioDDTReso();
+            MapHelper.CopyPropertiesTo(args.RowData, CurrentRigaDDT);
             SelectedArticolo = ArrayArticoli.Where(a => a.ID == CurrentRigaDDT.IDArticolo).FirstOrDefault() ?? new Articolo();
             ArrayUM.Clear();
             CodiceDescrizione cd1 = new CodiceDescrizione()
