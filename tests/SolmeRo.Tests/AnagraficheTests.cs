@@ -281,6 +281,7 @@ public class AnagraficheTests : RecordPageTests
         Assert.DoesNotContain("Latte fresco", list.Markup);
         Open(list, "Bitto fresco", "addeditarticolofresco/EDIT|F1|FB1");
         Remove(list, "Bitto forma intera");
+        HasValue(Form<AddEditArticoloFrescoPage>("addeditarticolofresco", "EDIT|F1"), "Codice", "");
         Assert.Equal(["FB1", "FL1"], Get<List<ArticoloFresco>>("api/ArticoliFresco/GetAll/**").Select(a => a.Codice).Order());
     }
 
